@@ -1,0 +1,10 @@
+using System;
+
+namespace RalvoRo.PlayerCore.Player
+{
+    public abstract class PlayerEventArgs: EventArgs
+    {
+        protected PlayerEventArgs()
+        { }
+    }
+}

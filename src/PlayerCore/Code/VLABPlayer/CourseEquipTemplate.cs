@@ -1,0 +1,12 @@
+using LabData;
+using LitJson;
+using VLabPlatform;
+
+namespace RalvoRo.PlayerCore.Courseware
+{
+    public enum CourseEquipTemplateType
+    {
+        ObjectEquip,
+        TemplateEquip,
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace RalvoRo.PlayerCore.Player
+{
+    [DisallowMultipleComponent]
+    internal abstract class MouseFreeCameraOperater : IFreeCameraOperater
+    {
+    }
+}
