@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 
-using RalvoRo.PlayerCore.Anim;
-using RalvoRo.PlayerCore.Equipment;
-using RalvoRo.PlayerCore.EquipAttribute;
 using RalvoRo.PlayerCore.Player;
 using RalvoRo.PlayerCore.Utility;
 

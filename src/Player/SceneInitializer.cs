@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using System.Threading;
-using VLabCoreCommon;
 using VLabResource;
 using VLabPlatform;
 

@@ -6,9 +6,7 @@ using VLabPlatform;
 using VLabResource;
 using Autofac;
 using UnityEngine;
-using VLabCoreCommon;
 using LitJson;
-using LabProjectBridge;
 using RalvoRo.LabEvent;
 using RalvoRo.PlayerCore.Courseware;
 
@@ -23,7 +21,7 @@ namespace RalvoRo.PlayerCore.Player
         {
             var playModel = PlayerCoreEntry.CoursePlayer.CurPlayModel;
 
-            if(playModel == PlayModel.Unknown || playModel == PlayModel.ED || PlayerCoreEntry.CoursePlayer.PlayerSettings.IsDebugMode)
+            if(playModel == PlayModel.TD || playModel == PlayModel.ED || PlayerCoreEntry.CoursePlayer.PlayerSettings.IsDebugMode)
             {
                 Scheduler.Instance.StartCoroutine(Construct3DSceneCo(callback));
             }

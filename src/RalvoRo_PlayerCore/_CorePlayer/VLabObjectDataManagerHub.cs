@@ -1,6 +1,5 @@
 using LitJson;
 using UnityEngine;
-using RalvoRo.PlayerCore.Common;
 using Autofac;
 
 namespace RalvoRo.PlayerCore.Player

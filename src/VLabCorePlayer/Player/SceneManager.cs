@@ -1,5 +1,4 @@
 using UnityEngine;
-using VLabCoreCommon;
 
 namespace RalvoRo.PlayerCore.Player
 {

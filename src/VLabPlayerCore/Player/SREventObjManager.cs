@@ -1,7 +1,5 @@
 using Autofac;
 using RalvoRo.LabFramework;
-using RalvoRo.PlayerCore.ObjectControl;
-using UnityASE;
 using UnityEngine;
 
 namespace RalvoRo.PlayerCore.Player

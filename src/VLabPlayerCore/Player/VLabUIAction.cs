@@ -6,8 +6,6 @@ using RalvoRo.PlayerCore.Courseware;
 using RalvoRo.LabFramework;
 using VLabPlatform;
 using VLabResource;
-using UnityEngine.UI;
-using UnityASE;
 
 namespace RalvoRo.PlayerCore.Player
 {

@@ -1,4 +1,3 @@
-using LabData;
 using LitJson;
 using VLabPlatform;
 

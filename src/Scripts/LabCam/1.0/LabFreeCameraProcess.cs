@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Autofac;
-using Tomato.ResourceManager;
 using UnityEngine;
 
 namespace RalvoRo.PlayerCore.Player

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using System.IO;
-using RalvoRo.PlayerCore.Data;
 using RalvoRo.PlayerCore.Player;
-using RalvoRo.PlayerCore.LogicInfo;
 
 namespace RalvoRo.PlayerCore.Courseware {
 

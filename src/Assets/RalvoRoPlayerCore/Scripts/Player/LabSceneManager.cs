@@ -8,7 +8,6 @@ using RalvoRo.LabFramework;
 using RalvoRo.PlayerCore.Courseware;
 using Newtonsoft.Json;
 using UnityEngine;
-using RalvoRo.LabDataConvert;
 using VLabPlatform;
 using VLabResource;
 using AgentSystem;

@@ -7,7 +7,7 @@ using UnityEngine;
 namespace RalvoRo.PlayerCore.Player
 {
     [Register(Singleton = true)]
-    class LuaCallBack : IVLabLuaListener
+    class LuaCallBack : IVLabLuaListener, IVLabApplication
     {
         private event Action<string, GameObject> equipObjCreatedCallback;
         private event Action<string, string, string> equipCreatedCallback;
@@ -183,5 +183,23 @@ namespace RalvoRo.PlayerCore.Player
                 this.equipResetCallback(guid);
             }
         }
+
+        #region IVLabApplication
+        public void OnEquipObjectCreated(string guid, string equipTypeId, string luaData)
+        {
+            InvokeEquipCreated(guid, equipTypeId, luaData);
+        }
+
+        public void OnAllEquipObjectsLoaded()
+        {
+            InvokeAllEquipLoaded();
+        }
+
+        //清除实验数据：LoadLabByPath 为当前实验设置的器材创建回调
+        public void ClearLabData()
+        {
+            this.equipObjCreatedCallback = null;
+        }
+        #endregion
     }
 }

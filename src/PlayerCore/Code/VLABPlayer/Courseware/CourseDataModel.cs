@@ -1,4 +1,3 @@
-using LabData;
 using RalvoRo.PlayerCore.Player;
 using UnityEngine;
 using VLabPlatform;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using Agent;
-using LabData;
 using RalvoRo.PlayerCore.Player;
 using UnityEngine;
 using UnityEngine.Events;

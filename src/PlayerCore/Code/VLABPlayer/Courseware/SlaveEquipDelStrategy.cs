@@ -9,5 +9,7 @@ namespace RalvoRo.PlayerCore.Courseware
         Related = 1,
         /// <summary> 单装备和从装备相互独立</summary>
         Independent = 2,
+        Indept = Independent,
+        Common = Related,
     }
 }

@@ -1,4 +1,3 @@
-using LabData;
 using RalvoRo.PlayerCore.Player;
 
 namespace RalvoRo.PlayerCore.Courseware

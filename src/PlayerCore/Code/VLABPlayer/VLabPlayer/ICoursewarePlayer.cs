@@ -1,5 +1,4 @@
 using System;
-using LabData;
 using RalvoRo.PlayerCore.Courseware;
 using UnityEngine;
 using VLabPlatform;

@@ -1,7 +1,6 @@
 using LabStepComponent.Controller;
 using LabStepComponent.Model;
 using UnityEngine;
-using Tomato;
 using BuildLabStepData.Controller;
 using BuildLabStepData.Model;
 using LabStepComponent;

@@ -39,7 +39,7 @@ namespace RalvoRo.PlayerCore.Courseware
 
         public override TeachInfoContentType ContentType
         {
-            get { return this.srcData.type; }
+            get { return (TeachInfoContentType)this.srcData.type; }
         }
 
         public override Transform2DInfo ContentTransInfo

@@ -4,7 +4,6 @@ using LabModel_2_0_0;
 using LitJson;
 using UnityEngine;
 using VLabPlatform;
-using EquipGroupDelStrategy = RalvoRo.PlayerCore.Player.EquipGroupDelStrategy;
 using EquipGroupType = VLabPlatform.EquipGroupType;
 using EquipType = VLabPlatform.EquipType;
 
@@ -269,9 +268,9 @@ namespace RalvoRo.PlayerCore.Courseware
                 this.GroupID = Player.PlayerCoreEntry.CourseMgr.CourseModel.CurScene.NextGroupId();
             }
 
-            this.srcData.groupData.delStrategy = egCfg.GroupDelStrategy;
-            slaveEquipData.SlaveType = egCfg.SlaveType;
-            slaveEquipData.SlaveDelStrategy = egCfg.SlaveDelStrategy;
+            this.srcData.groupData.delStrategy = (EquipGroupDelStrategy)egCfg.GroupDelStrategy;
+            slaveEquipData.SlaveType = (SlaveEquipType)egCfg.SlaveType;
+            slaveEquipData.SlaveDelStrategy = (SlaveEquipDelStrategy)egCfg.SlaveDelStrategy;
 
             if (slaveEquipData is CourseEquipDataV20)
             {

@@ -598,9 +598,9 @@ namespace RalvoRo.PlayerCore.Courseware
 
                     if(null != courseEquipDataV20 && null != courseEquipDataV20.SrcData && null != courseEquipDataV20.SrcData.groupData)
                     {
-                        courseEquipDataV20.SrcData.groupData.delStrategy = DelStrategy.Independent;
-                        courseEquipDataV20.SrcData.groupData.slaveType = SlaveType.IndependentSlave;
-                        courseEquipDataV20.SrcData.groupData.slaveDelStrategy = SlaveDelStrategy.Independent;
+                        courseEquipDataV20.SrcData.groupData.delStrategy = (EquipGroupDelStrategy)DelStrategy.Independent;
+                        courseEquipDataV20.SrcData.groupData.slaveType = (SlaveEquipType)SlaveType.IndependentSlave;
+                        courseEquipDataV20.SrcData.groupData.slaveDelStrategy = (SlaveEquipDelStrategy)SlaveDelStrategy.Independent;
                     }
 
                     EquipObjectData newEquipObjectData = new EquipObjectData();

@@ -1,0 +1,3 @@
+-- 灯座 (LampHolder) agent
+LampHolderAgent = {}
+return LampHolderAgent

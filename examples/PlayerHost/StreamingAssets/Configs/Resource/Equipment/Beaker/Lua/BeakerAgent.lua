@@ -1,0 +1,3 @@
+-- 烧杯 (Beaker) agent
+BeakerAgent = {}
+return BeakerAgent

@@ -1,0 +1,3 @@
+-- 干电池 (DryBattery) agent
+DryBatteryAgent = {}
+return DryBatteryAgent

@@ -1,0 +1,3 @@
+-- 小灯泡 (SmallBulb) agent
+SmallBulbAgent = {}
+return SmallBulbAgent

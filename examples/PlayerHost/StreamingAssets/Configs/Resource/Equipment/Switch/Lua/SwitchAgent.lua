@@ -1,0 +1,3 @@
+-- 开关 (Switch) agent
+SwitchAgent = {}
+return SwitchAgent
