@@ -53,15 +53,6 @@ namespace AgentSystem
                 return agents.TryGetValue(guid, out agent);
             }
         }
-
-        /// <summary> Removes every agent. </summary>
-        public void Clear()
-        {
-            lock (agents)
-            {
-                agents.Clear();
-            }
-        }
     }
 
     public class Agent

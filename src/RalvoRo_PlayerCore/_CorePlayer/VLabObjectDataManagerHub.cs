@@ -383,7 +383,7 @@ namespace RalvoRo.PlayerCore.Player
 
         public void RemoveListenerOnSetElementParams(System.Action<string, string, string> callBack)
         {
-            this.onSetElementParams = null;
+            this.onSetElementParams -= callBack;
         }
 
         System.Action onClickEmpty;

@@ -46,7 +46,7 @@ namespace RalvoRo.PlayerCore.Player
 
             if (jsonData.ContainsKey(Key_TYPE))
             {
-                LabObjectType = (string)jsonData[Key_TYPE];
+                LabObjectType = jsonData[Key_TYPE].ToString();
             }
 
             if (jsonData.ContainsKey(Key_CANDELETE))

@@ -266,10 +266,12 @@ namespace RalvoRo.PlayerCore.Player
 
         public void OnEquipInteractted(string guid, string paramKey, string paramValue)
         {
+            OnEquipInteractted(new[] { guid, paramKey, paramValue });
         }
 
         public void OnEquipInteractted(string[] strs)
         {
+            vLabUIAction.OnEquipInteractted(ConsturctParamJson(strs));
         }
     }
 }

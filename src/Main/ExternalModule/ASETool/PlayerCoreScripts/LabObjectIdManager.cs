@@ -24,10 +24,10 @@ namespace RalvoRo.PlayerCore.Player
         public void AddId(string entityId, string guid)
         {
             if (entityIdList.ContainsKey(entityId))
-                entityIdList.Remove(entityId);
+                RemoveEntityId(entityId);
 
             if (guidIdList.ContainsKey(guid))
-                guidIdList.Remove(guid);
+                RemoveGUID(guid);
 
             entityIdList.Add(entityId, guid);
             guidIdList.Add(guid, entityId);

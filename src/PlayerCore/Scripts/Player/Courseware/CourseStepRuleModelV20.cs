@@ -839,6 +839,7 @@ namespace RalvoRo.PlayerCore.Courseware
             }
             foreach (var condition in conditions)
             {
+                this.AddCondition(condition);
                 if (string.IsNullOrEmpty(targetGroup.Conditions))
                 {
                     targetGroup.Conditions = condition.Id;
@@ -847,7 +848,6 @@ namespace RalvoRo.PlayerCore.Courseware
                 {
                     targetGroup.Conditions = string.Format("{0}*{1}", targetGroup.Conditions, condition.Id);
                 }
-                this.AddCondition(condition);
             }
 
             // 设置后直接Dirty为true

@@ -154,6 +154,9 @@ namespace RalvoRo.PlayerCore.Courseware
                     continue;
                 }
 
+                if (jd[key] == null)
+                    continue;
+
                 if (jd[key].IsArray)
                 {
                     for (int i = 0; i < jd[key].Count; ++i)

@@ -269,6 +269,10 @@ namespace RalvoRo.PlayerCore.Courseware
             }
 
             this.srcData.groupData.delStrategy = (EquipGroupDelStrategy)egCfg.GroupDelStrategy;
+            if (slaveEquipData is CourseEquipDataV20 slaveV20 && null == slaveV20.srcData.groupData)
+            {
+                slaveV20.srcData.groupData = new GroupData { groupID = this.GroupID };
+            }
             slaveEquipData.SlaveType = (SlaveEquipType)egCfg.SlaveType;
             slaveEquipData.SlaveDelStrategy = (SlaveEquipDelStrategy)egCfg.SlaveDelStrategy;
 
