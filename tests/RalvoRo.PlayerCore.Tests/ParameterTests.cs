@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using Autofac;
 using LitJson;
 using Newtonsoft.Json.Linq;
 using RalvoRo.LabEvent;
+using RalvoRo.LabFramework;
 using RalvoRo.PlayerCore.Courseware;
 using RalvoRo.PlayerCore.Player;
 using UnityEngine;
@@ -26,6 +28,28 @@ namespace RalvoRo.PlayerCore.Tests
 
         private class Receiver : IMsgReceiver
         {
+        }
+
+        /// <summary> The PC editor application's runtime facts: the application that may edit the flags. </summary>
+        private class EditorApplication : IVLabCommon
+        {
+            public bool UseLocalResource
+            {
+                get { return false; }
+            }
+
+            public ApplicationType ApplicationType
+            {
+                get { return ApplicationType.PC; }
+            }
+        }
+
+        /// <summary> Registers the application's IVLabCommon in the container, as the application does at boot. </summary>
+        private static void UseApplication(IVLabCommon application)
+        {
+            var builder = new ContainerBuilder();
+            builder.RegisterInstance(application).As<IVLabCommon>();
+            builder.Update(DependencyInjection.Container);
         }
 
         /// <summary> Opens the sample and tells the player the battery's entity id, as the host does (S7). </summary>
@@ -381,6 +405,18 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.False(model.SetEquipExparamValue(copyGuid, "Voltage", "IsEditor", "False"));
             Assert.False(model.SetEquipExparamValue(copyGuid, "InternalResistance", "IsShow", "False"));
             Assert.Equal("True", editor.GetValue(copyGuid, "Voltage", "IsEditor"));
+            UseApplication(new EditorApplication());
+            try
+            {
+                Assert.True(model.SetEquipExparamValue(copyGuid, "Voltage", "IsEditor", "False"));
+                Assert.True(model.SetEquipExparamValue(copyGuid, "InternalResistance", "IsShow", "False"));
+                Assert.False(model.SetEquipExparamValue(copyGuid, "Current", "IsShow", ""));
+            }
+            finally
+            {
+                UseApplication(new PlayerHost.HostApplication());
+            }
+            Assert.Equal("False", editor.GetValue(copyGuid, "Voltage", "IsEditor"));
 
             var dstDir = TestLab.NewTempDir();
             string labName = "Saved" + Guid.NewGuid().ToString("N");
@@ -403,7 +439,8 @@ namespace RalvoRo.PlayerCore.Tests
             {
                 "4500adbe-b462-4e3a-bf84-e5d23b881644/Voltage:IsShow=True,IsEditor=True",
                 BatteryGuid + "/Voltage:IsShow=True,IsEditor=True",
-                copyGuid + "/Voltage:IsShow=True,IsEditor=True",
+                copyGuid + "/Voltage:IsShow=True,IsEditor=False",
+                copyGuid + "/InternalResistance:IsShow=False",
             }, rows);
         }
     }

@@ -117,6 +117,11 @@ namespace RalvoRo.PlayerCore.Courseware
         public bool Pack(string dstDir)
         {
             Flush();
+            LabStepSingleton<BuiltReportDataController>.Instance.Clear();
+            foreach (var item in reportDict)
+            {
+                LabStepSingleton<BuiltReportDataController>.Instance.AddLabReportData(item.Value.reportData);
+            }
 
             // pack picture model
             PackPicModel(dstDir);

@@ -63,8 +63,8 @@ namespace RalvoRo.PlayerCore.Player
             origCamRotation = LabOperaterDefine.controlCamera.transform.rotation;
             origCamFov = LabOperaterDefine.fovCamera.fieldOfView;
 
-            var camPosition = labBaseObject.transform.localPosition +
-                Quaternion.Euler(lookObj.transform.forward) * new Vector3(0, 1.3f, 0.76f);
+            var camPosition = lookObj.transform.position -
+                Quaternion.Euler(20f, 0f, 0f) * new Vector3(0, 0, distance);
 
             var fixedData = new CameraFixedData(camPosition, Quaternion.Euler(20f, 0f, 0f), 45);
 
