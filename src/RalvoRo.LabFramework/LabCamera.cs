@@ -7,13 +7,10 @@ namespace RalvoRo.LabFramework
     /// </summary>
     public class LabCamera
     {
-        public LabCamera(LabCameraType cameraType, Camera cameraObject)
+        public LabCamera(Camera cameraObject)
         {
-            CameraType = cameraType;
             CameraObject = cameraObject;
         }
-
-        public LabCameraType CameraType { get; private set; }
 
         public Camera CameraObject { get; private set; }
     }

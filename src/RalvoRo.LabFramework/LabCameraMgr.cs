@@ -19,7 +19,7 @@ namespace RalvoRo.LabFramework
             if (camera == null)
                 throw new ArgumentNullException(nameof(camera));
 
-            cameras[cameraType] = new LabCamera(cameraType, camera);
+            cameras[cameraType] = new LabCamera(camera);
         }
 
         public void UnRegisterCamera(LabCameraType cameraType)

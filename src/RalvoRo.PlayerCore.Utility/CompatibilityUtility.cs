@@ -11,7 +11,6 @@ namespace RalvoRo.PlayerCore.Utility
     /// </summary>
     public static class CompatibilityUtility
     {
-        private const string Version_1_0_0 = "1.0.0";
         private const string Version_2_0_0 = "2.0.0";
 
         // 1.0课件数据的键

@@ -5,7 +5,7 @@ namespace VLabResource
 {
     /// <summary>
     /// 资源中心：本地器材、部件和药品包的目录。
-    /// 目录文件为 {ConfigsPath}/Configs/Resource/ResourceCatalogue.json，首次查询时加载，ConfigsPath 改变或调用 Reload 后重新加载。
+    /// 目录文件为 {ConfigsPath}/Configs/Resource/ResourceCatalogue.json，首次查询时加载，ConfigsPath 改变后重新加载。
     /// ModuleManager.Instance.DataManager 查询的是同一份目录。
     /// </summary>
     public class VLabResourceCenter
@@ -32,17 +32,6 @@ namespace VLabResource
         public string CataloguePath
         {
             get { return GetConfigsPath() + "/" + CatalogueFile; }
-        }
-
-        /// <summary>
-        /// 丢弃已加载的目录，下次查询时重新读取目录文件
-        /// </summary>
-        public void Reload()
-        {
-            lock (syncRoot)
-            {
-                catalogue = null;
-            }
         }
 
         /// <summary>

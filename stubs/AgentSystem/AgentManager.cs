@@ -19,7 +19,7 @@ namespace AgentSystem
                 return null;
             }
 
-            Agent agent = new Agent(guid, agentObj);
+            Agent agent = new Agent(agentObj);
             lock (agents)
             {
                 agents[guid] = agent;
@@ -57,13 +57,10 @@ namespace AgentSystem
 
     public class Agent
     {
-        public readonly string guid;
-
         public GameObject agentObj;
 
-        public Agent(string guid, GameObject agentObj)
+        public Agent(GameObject agentObj)
         {
-            this.guid = guid;
             this.agentObj = agentObj;
         }
     }

@@ -277,15 +277,6 @@ namespace LitJson
                     return instObject.GetAt(index).Value;
                 throw new InvalidOperationException("The JsonData instance has to be initialized first");
             }
-            set
-            {
-                if (type == JsonType.Array)
-                    instArray[index] = value;
-                else if (type == JsonType.Object)
-                    instObject.SetAt(index, value);
-                else
-                    throw new InvalidOperationException("The JsonData instance has to be initialized first");
-            }
         }
 
         public bool ContainsKey(string key)
@@ -431,21 +422,6 @@ namespace LitJson
             if (data.type != JsonType.Int)
                 throw new InvalidCastException("Instance of JsonData doesn't hold an int");
             return data.instInt;
-        }
-
-        /// <summary>A Long, Int or Uint as a long.</summary>
-        public static explicit operator long(JsonData data)
-        {
-            switch (data.type)
-            {
-                case JsonType.Long:
-                    return data.instLong;
-                case JsonType.Int:
-                    return data.instInt;
-                case JsonType.Uint:
-                    return data.instUint;
-            }
-            throw new InvalidCastException("Instance of JsonData doesn't hold a long");
         }
 
         public static explicit operator string(JsonData data)

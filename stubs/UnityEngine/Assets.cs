@@ -50,11 +50,6 @@ namespace UnityEngine
             return request;
         }
 
-        public Object LoadAsset(string name)
-        {
-            return LoadAsset<Object>(name);
-        }
-
         /// <summary>
         /// A blank prefab named after the asset (the last segment of the name, without extension); one per name.
         /// </summary>
@@ -149,11 +144,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
 
-        public static Object Load(string path)
-        {
-            return Load<Object>(path);
-        }
-
         /// <summary>
         /// A blank prefab named after the last segment of the path; one per path.
         /// </summary>
@@ -210,7 +200,6 @@ namespace UnityEngine.SceneManagement
     public enum LoadSceneMode
     {
         Single = 0,
-        Additive = 1,
     }
 
     public class SceneManager

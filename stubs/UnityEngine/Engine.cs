@@ -25,14 +25,6 @@ namespace UnityEngine
         private static bool initializeMethodsRun;
 
         /// <summary>
-        /// Frames run so far; the first RunFrame is frame 1.
-        /// </summary>
-        public static int FrameCount
-        {
-            get { return frameCount; }
-        }
-
-        /// <summary>
         /// Runs one frame: Start of the components added since the last frame, Update, coroutines waiting for the
         /// next frame or for a finished instruction, LateUpdate, coroutines waiting for the end of the frame, then the
         /// objects marked by Destroy are destroyed.
@@ -53,7 +45,6 @@ namespace UnityEngine
                 }
                 frameCount++;
                 endOfFramePassed = false;
-                Time.BeginFrame(frameCount);
                 Input.BeginFrame();
                 CompleteOperations();
 

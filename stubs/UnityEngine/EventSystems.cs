@@ -39,16 +39,13 @@ namespace UnityEngine.EventSystems
     {
         public PointerEventData(EventSystem eventSystem)
         {
-            this.eventSystem = eventSystem;
         }
-
-        internal EventSystem eventSystem { get; }
 
         public Vector2 position { get; set; }
     }
 
     public struct RaycastResult
     {
-        public GameObject gameObject { get; set; }
+        public GameObject gameObject { get; }
     }
 }

@@ -20,16 +20,6 @@ namespace UnityEngine.Events
             calls.Add(call ?? throw new ArgumentNullException("call"));
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            calls.RemoveAll(c => c.Equals(call));
-        }
-
-        public void RemoveAllListeners()
-        {
-            calls.Clear();
-        }
-
         public void Invoke()
         {
             foreach (var call in calls.ToArray())
@@ -49,50 +39,11 @@ namespace UnityEngine.Events
             calls.Add(call ?? throw new ArgumentNullException("call"));
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            calls.RemoveAll(c => c.Equals(call));
-        }
-
-        public void RemoveAllListeners()
-        {
-            calls.Clear();
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (var call in calls.ToArray())
             {
                 call(arg0);
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1>
-    {
-        private readonly List<UnityAction<T0, T1>> calls = new List<UnityAction<T0, T1>>();
-
-        public void AddListener(UnityAction<T0, T1> call)
-        {
-            calls.Add(call ?? throw new ArgumentNullException("call"));
-        }
-
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            calls.RemoveAll(c => c.Equals(call));
-        }
-
-        public void RemoveAllListeners()
-        {
-            calls.Clear();
-        }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (var call in calls.ToArray())
-            {
-                call(arg0, arg1);
             }
         }
     }

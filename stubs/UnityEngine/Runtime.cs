@@ -11,28 +11,25 @@ namespace UnityEngine
         Began,
         Moved,
         Stationary,
-        Ended,
-        Canceled,
+        Canceled = 4,
     }
 
     public struct Touch
     {
         public Touch(Vector2 position, Vector2 deltaPosition, TouchPhase phase)
         {
-            fingerId = 0;
             this.position = position;
             this.deltaPosition = deltaPosition;
             this.phase = phase;
         }
 
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
+        public Vector2 position { get; }
+        public Vector2 deltaPosition { get; }
+        public TouchPhase phase { get; }
     }
 
     /// <summary>
-    /// Input state is set by the host (SetAxis, SetMouseButton, mousePosition, SetTouches, touchSupported);
+    /// Input state is set by the host (SetAxis, SetMouseButton, SetTouches, touchSupported);
     /// the Down/Up edges of the mouse buttons are computed at the start of each frame.
     /// </summary>
     public static class Input
@@ -46,7 +43,7 @@ namespace UnityEngine
         private static readonly bool[] buttonUp = new bool[ButtonCount];
         private static Touch[] touches = new Touch[0];
 
-        public static Vector3 mousePosition { get; set; }
+        public static Vector3 mousePosition { get; }
 
         public static bool touchSupported { get; set; }
 
@@ -130,27 +127,9 @@ namespace UnityEngine
         /// </summary>
         public static float deltaTime { get; set; } = 1f / 60f;
 
-        /// <summary>
-        /// Game time at the start of the frame: the sum of deltaTime over the frames run.
-        /// </summary>
-        public static float time { get; private set; }
-
         public static float realtimeSinceStartup
         {
             get { return (float)(startupOffset + clock.Elapsed.TotalSeconds); }
-        }
-
-        public static int frameCount
-        {
-            get { return Engine.FrameCount; }
-        }
-
-        internal static void BeginFrame(int frame)
-        {
-            if (frame > 1)
-            {
-                time += deltaTime;
-            }
         }
     }
 
@@ -164,19 +143,19 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Platform and paths are set by the host; by default a Linux player whose data sit beside the program.
+    /// A Linux player whose data sit beside the program; the streaming assets path is set by the host.
     /// </summary>
     public static class Application
     {
         private static readonly string baseDirectory = AppContext.BaseDirectory.Replace('\\', '/').TrimEnd('/');
 
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform { get; } = RuntimePlatform.LinuxPlayer;
 
-        public static string dataPath { get; set; } = baseDirectory;
+        public static string dataPath { get; } = baseDirectory;
 
         public static string streamingAssetsPath { get; set; } = baseDirectory + "/StreamingAssets";
 
-        public static string persistentDataPath { get; set; } = baseDirectory + "/PersistentData";
+        public static string persistentDataPath { get; } = baseDirectory + "/PersistentData";
     }
 
     /// <summary>

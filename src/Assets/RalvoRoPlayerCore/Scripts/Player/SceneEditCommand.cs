@@ -11,7 +11,5 @@ namespace RalvoRo.PlayerCore.Courseware
         LabObjDelete,
         /// <summary> 仪器库中创建器材模版 </summary>
         EquipToEditorParticleEquipCreate,
-        /// <summary> 删除仪器库中的器材模版 </summary>
-        EditorEquipListDelete,
     }
 }

@@ -32,7 +32,7 @@ namespace RalvoRo.PlayerCore.Courseware
         public abstract CourseEquipTemplate GetMasterEquipTemplate(string guid);
 
         /// <summary>
-        /// 按消息更新器材模版（SceneEditCommand.EquipToEditorParticleEquipCreate 添加，SceneEditCommand.EditorEquipListDelete 删除），并广播该消息
+        /// 按消息更新器材模版（SceneEditCommand.EquipToEditorParticleEquipCreate 添加，"EditorEquipListDelete" 删除），并广播该消息
         /// </summary>
         public abstract void UpdateEquipTemplate(CourseEquipTemplate equipTemplate, string msgName, string equipGuid);
 
