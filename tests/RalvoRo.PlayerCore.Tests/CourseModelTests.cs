@@ -22,14 +22,7 @@ namespace RalvoRo.PlayerCore.Tests
     public class CourseModelTests
     {
         // GUIDs of the sample courseware (examples/PlayerHost/Sample/SimpleCircuit)
-        private const string BatteryTemplate = "4500adbe-b462-4e3a-bf84-e5d23b881644";
         private const string BeakerTemplate = "8d9c5de1-a71a-4fe2-8dbf-1b050881120d";
-        private const string Battery = "3a46a40d-a64f-4326-91ce-b09143be683d";
-        private const string Switch = "6432918f-6a04-4983-94d5-fb5a5f7ab48a";
-        private const string Bulb = "60840cb4-845f-47e1-891b-cb562cbde91c";
-        private const string LampHolder = "3ad3e8df-1d39-4bbc-938b-b50639be24b0";
-        private const string Beaker = "1e252965-664c-4cdc-b121-0bb05f80c90f";
-        private const string ConnectStep = "f209dce7-c746-4c6f-98e5-2471e747fe31";
         private const string ConnectSubStep = "6fddec11-d2f3-4a67-a226-6938e1dcc094";
         private const string CloseStep = "9bd98c34-5d86-4bb4-a232-ed53049274b7";
         private const string ConnectGroup = "d4222f2e-05a1-4181-a1c2-075ebdfee616";
@@ -37,7 +30,6 @@ namespace RalvoRo.PlayerCore.Tests
         private const string Card = "0c8e1f2a-3b4d-4e5f-8a9b-1c2d3e4f5a61";
         private const string SwitchFault = "8a0a321e-09ee-48c9-89cd-0139893bdb18";
         private const string AmmeterFault = "0477e3a7-3ae8-4892-bb59-806a9639c6ff";
-        private const string SampleReport = "2f1e0d9c-8b7a-4695-a4b3-c2d1e0f9a8b7";
         private const string KeepConditionsGuid = "e4b7c731-82d9-4b6c-8316-123456789000";
 
         private static ICoursewareManager Manager
@@ -77,7 +69,7 @@ namespace RalvoRo.PlayerCore.Tests
             settings.Mechanics.ZhongLiJiaSuDu = 1.6f;
 
             Assert.True(settings.Chemistry.XianShiNongDu);
-            Assert.True(settings.Chemistry.GetChemContainerShowState(Beaker));
+            Assert.True(settings.Chemistry.GetChemContainerShowState(Sample.Beaker));
             settings.Chemistry.XianShiNongDu = false;
 
             Assert.False(settings.Magnetism.XianShiCiGanXian);
@@ -112,13 +104,13 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.True(model.IsDirty);
             Assert.Equal(1, model.Settings.Time.Speed);
             Assert.False(model.Settings.Common.XianShiDuShu);
-            Assert.False(model.Settings.Chemistry.GetChemContainerShowState(Beaker));
+            Assert.False(model.Settings.Chemistry.GetChemContainerShowState(Sample.Beaker));
 
             model.RecoverLastSettings();
             Assert.Equal(4, model.Settings.Time.Speed);
             Assert.Equal(9.8f, model.Settings.Mechanics.ZhongLiJiaSuDu);
             Assert.True(model.Settings.Common.XianShiDuShu);
-            Assert.True(model.Settings.Chemistry.GetChemContainerShowState(Beaker));
+            Assert.True(model.Settings.Chemistry.GetChemContainerShowState(Sample.Beaker));
 
             model.StateChangedHandler -= onState;
             Assert.Equal(new[] { true, false, true }, states);
@@ -185,7 +177,7 @@ namespace RalvoRo.PlayerCore.Tests
                     Assert.Equal(equip.GUID, slave.MasterGuid);
                 }
             }
-            Assert.Equal(new[] { LampHolder }, scene.GetSlaveIds(Bulb));
+            Assert.Equal(new[] { Sample.LampHolder }, scene.GetSlaveIds(Sample.Bulb));
             Assert.Contains(scene.GetSceneEquipments(), e => e.EquipCode == "LampHolder" && e.EquipTypeID == 201);
         }
 
@@ -200,7 +192,7 @@ namespace RalvoRo.PlayerCore.Tests
             var battery = Manager.CreateEquipObject("DryBattery", 101);
             objects.UpdateEquipObject(battery, "EquipToScene", battery.GUID);
             objects.GetEquipObject(battery.GUID).IsFixed = true;
-            objects.UpdateEquipObject(null, "LabObjDelete", Beaker);
+            objects.UpdateEquipObject(null, "LabObjDelete", Sample.Beaker);
             var switchTemplate = Manager.CreateEquipTemplate("Switch", 102);
             templates.UpdateEquipTemplate(switchTemplate, "EquipToEditorParticleEquipCreate", switchTemplate.GUID);
             templates.GetEquipTemplate(switchTemplate.GUID).NumCount = 3;
@@ -210,12 +202,12 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.True(model.IsDirty);
             Assert.Equal(new[]
             {
-                "EquipToScene " + battery.GUID, "LabObjDelete " + Beaker,
+                "EquipToScene " + battery.GUID, "LabObjDelete " + Sample.Beaker,
                 "EquipToEditorParticleEquipCreate " + switchTemplate.GUID, "EditorEquipListDelete " + BeakerTemplate,
             }, messages.Received);
 
             var scene = Reload(Save("EquipSaved")).CurScene;
-            Assert.Equal(new[] { Battery, Switch, Bulb, battery.GUID }.OrderBy(g => g),
+            Assert.Equal(new[] { Sample.Battery, Sample.Switch, Sample.Bulb, battery.GUID }.OrderBy(g => g),
                 scene.EquipObjectList.GetAllEquipObjects().Select(o => o.GUID).OrderBy(g => g));
             var savedBattery = scene.EquipObjectList.GetEquipObject(battery.GUID);
             Assert.Equal("DryBattery", savedBattery.EquipCode);
@@ -231,14 +223,14 @@ namespace RalvoRo.PlayerCore.Tests
         public void TheSampleGroupsSlaveIsDeletedWithItsMaster()
         {
             var objects = TestLab.OpenSample().CurScene.EquipObjectList;
-            Assert.True(objects.IsSlaveOfGroup(LampHolder));
-            Assert.Equal(new[] { LampHolder }, objects.GetDeleteGroupObjects(Bulb));
-            Assert.Equal(new[] { Bulb, LampHolder }, objects.GetDeleteGroupObjects(LampHolder));
+            Assert.True(objects.IsSlaveOfGroup(Sample.LampHolder));
+            Assert.Equal(new[] { Sample.LampHolder }, objects.GetDeleteGroupObjects(Sample.Bulb));
+            Assert.Equal(new[] { Sample.Bulb, Sample.LampHolder }, objects.GetDeleteGroupObjects(Sample.LampHolder));
 
-            objects.UpdateEquipObject(null, "LabObjDelete", Bulb);
-            Assert.Null(objects.GetEquipObject(Bulb));
-            Assert.Null(objects.GetEquipObject(LampHolder));
-            Assert.Null(objects.GetSlave(LampHolder));
+            objects.UpdateEquipObject(null, "LabObjDelete", Sample.Bulb);
+            Assert.Null(objects.GetEquipObject(Sample.Bulb));
+            Assert.Null(objects.GetEquipObject(Sample.LampHolder));
+            Assert.Null(objects.GetSlave(Sample.LampHolder));
             Assert.Equal(3, objects.EquipObjectsCount);
         }
 
@@ -250,19 +242,19 @@ namespace RalvoRo.PlayerCore.Tests
             var sceneMgr = TestLab.Resolve<ILabSceneMgr>();
             string related = null;
             string independent = null;
-            sceneMgr.CreateSlaveEquipment(Switch, "LampHolder", 201, "{\"SlaveType\":0,\"SlaveDelStrategy\":1,\"DelStrategy\":1}",
+            sceneMgr.CreateSlaveEquipment(Sample.Switch, "LampHolder", 201, "{\"SlaveType\":0,\"SlaveDelStrategy\":1,\"DelStrategy\":1}",
                 (guid, go, json) => related = guid);
-            sceneMgr.CreateSlaveEquipment(Switch, "LampHolder", 201, "{\"SlaveType\":1,\"SlaveDelStrategy\":2,\"DelStrategy\":1}",
+            sceneMgr.CreateSlaveEquipment(Sample.Switch, "LampHolder", 201, "{\"SlaveType\":1,\"SlaveDelStrategy\":2,\"DelStrategy\":1}",
                 (guid, go, json) => independent = guid);
 
-            Assert.Equal(2, objects.GetEquipObject(Switch).GroupID);
-            Assert.Equal(new[] { related, independent }, scene.GetSlaveIds(Switch));
+            Assert.Equal(2, objects.GetEquipObject(Sample.Switch).GroupID);
+            Assert.Equal(new[] { related, independent }, scene.GetSlaveIds(Sample.Switch));
             Assert.Equal(SlaveEquipDelStrategy.Related, objects.GetSlave(related).SlaveDelStrategy);
             Assert.Equal(SlaveEquipType.Independent, objects.GetSlave(independent).SlaveType);
-            Assert.Equal(new[] { related }, objects.GetDeleteGroupObjects(Switch));
+            Assert.Equal(new[] { related }, objects.GetDeleteGroupObjects(Sample.Switch));
 
-            objects.UpdateEquipObject(null, "LabObjDelete", Switch);
-            Assert.Null(objects.GetEquipObject(Switch));
+            objects.UpdateEquipObject(null, "LabObjDelete", Sample.Switch);
+            Assert.Null(objects.GetEquipObject(Sample.Switch));
             Assert.Null(objects.GetEquipObject(related));
             Assert.Equal("LampHolder", objects.GetEquipObject(independent).EquipCode);
             Assert.False(objects.IsSlaveOfGroup(independent));
@@ -278,7 +270,7 @@ namespace RalvoRo.PlayerCore.Tests
             var rule = TestLab.OpenSample().StepRule;
             Assert.Equal(new[] { "连接电路", "闭合开关" }, rule.Steps.Select(s => s.StepTitle));
 
-            var connect = rule.GetStep(ConnectStep);
+            var connect = rule.GetStep(Sample.ConnectStep);
             connect.StepTitle = "断开开关后连接电路";
             Assert.True(rule.ModifyStep(connect));
             Assert.True(rule.DeleteStep(CloseStep));
@@ -286,7 +278,7 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.True(rule.AddStep(measure));
 
             // a deleted sub-step takes its condition group with it; the new sub-step gets a group of its own
-            Assert.True(rule.DeleteSubStep(ConnectStep, ConnectSubStep));
+            Assert.True(rule.DeleteSubStep(Sample.ConnectStep, ConnectSubStep));
             Assert.Null(rule.GetConditionGroup(ConnectGroup));
             var sub = new SubStepData { Type = AttentionType.BigText };
             Assert.True(rule.AddSubStep(measure.Id, sub));
@@ -321,7 +313,7 @@ namespace RalvoRo.PlayerCore.Tests
 
             var saved = Reload(Save("StepsSaved")).StepRule;
             Assert.Equal(new[] { "断开开关后连接电路", "测量电压" }, saved.Steps.Select(s => s.StepTitle));
-            Assert.Empty(saved.GetStep(ConnectStep).SubSteps);
+            Assert.Empty(saved.GetStep(Sample.ConnectStep).SubSteps);
             var savedSub = saved.GetStep(measure.Id).SubSteps.Single();
             Assert.Equal(sub.SubID, savedSub.SubID);
             Assert.Equal(group.Id, saved.GetSubStepConditionGroup(savedSub).groupGuid);
@@ -366,7 +358,7 @@ namespace RalvoRo.PlayerCore.Tests
         public void ReportsWithQuestionsAndAnswersSurviveASaveAndAReload()
         {
             var reports = TestLab.OpenSample().Report;
-            var sample = reports.GetReport(SampleReport);
+            var sample = reports.GetReport(Sample.Report);
             Assert.Equal("闭合开关", sample.StepTitle);
             var question = sample.GetQuestion(0);
             Assert.Equal(new[] { "A", "B" }, question.Answers.Select(x => x.Label));
@@ -390,8 +382,8 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.Null(reports.GetReport(dropped.Id));
 
             var saved = Reload(Save("ReportsSaved")).Report;
-            Assert.Equal(new[] { SampleReport, added.Id }.OrderBy(x => x), saved.Reports.Select(r => r.Id).OrderBy(x => x));
-            var savedSample = saved.GetReport(SampleReport).GetQuestion(0);
+            Assert.Equal(new[] { Sample.Report, added.Id }.OrderBy(x => x), saved.Reports.Select(r => r.Id).OrderBy(x => x));
+            var savedSample = saved.GetReport(Sample.Report).GetQuestion(0);
             Assert.Equal("闭合开关后小灯泡为什么会发光？", savedSample.Question);
             Assert.Equal(20f, savedSample.Score);
             Assert.Equal(2, savedSample.AnswersCount);
@@ -577,14 +569,7 @@ namespace RalvoRo.PlayerCore.Tests
         /// <summary> Saves the open courseware through ICoursewareManager into a fresh folder, running frames until done. </summary>
         private static string Save(string labName)
         {
-            var dir = TestLab.NewTempDir();
-            bool? saved = null;
-            string error = null;
-            Manager.SaveCourseware(dir, labName, ok => saved = ok, null, e => { error = e; saved = false; });
-            Assert.True(TestLab.Until(() => saved.HasValue), "the courseware was not saved in time");
-            Assert.Null(error);
-            Assert.True(saved.Value);
-            return Path.Combine(dir, labName + ".lab");
+            return TestLab.Save(TestLab.NewTempDir(), labName);
         }
 
         private static CourseModel Reload(string labPath)

@@ -18,14 +18,6 @@ namespace RalvoRo.PlayerCore.Tests
     /// </summary>
     public class CoursewareFileTests
     {
-        private const string BatteryGuid = "3a46a40d-a64f-4326-91ce-b09143be683d";
-        private const string BatteryTemplateGuid = "4500adbe-b462-4e3a-bf84-e5d23b881644";
-        private const string SwitchGuid = "6432918f-6a04-4983-94d5-fb5a5f7ab48a";
-        private const string BulbGuid = "60840cb4-845f-47e1-891b-cb562cbde91c";
-        private const string HolderGuid = "3ad3e8df-1d39-4bbc-938b-b50639be24b0";
-        private const string BeakerGuid = "1e252965-664c-4cdc-b121-0bb05f80c90f";
-        private const string ConnectStepGuid = "f209dce7-c746-4c6f-98e5-2471e747fe31";
-        private const string ReportGuid = "2f1e0d9c-8b7a-4695-a4b3-c2d1e0f9a8b7";
 
         private static ICoursewarePlayer Player
         {
@@ -113,7 +105,7 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.Equal("2.0.0", parsedContent.LabFileVersion);
             Assert.Equal("Physics", parsedContent.Settings.Common.Subject);
             Assert.Equal(1, parsedContent.CurScene.ID);
-            Assert.Equal(new[] { BatteryGuid, SwitchGuid, BulbGuid, BeakerGuid },
+            Assert.Equal(new[] { Sample.Battery, Sample.Switch, Sample.Bulb, Sample.Beaker },
                 parsedContent.CurScene.EquipObjectList.GetAllEquipObjects().Select(o => o.GUID).OrderBy(SampleOrder));
             Assert.Equal(4, parsedContent.CurScene.EquipTemplateList.EquipTemplatesCount);
         }
@@ -126,19 +118,15 @@ namespace RalvoRo.PlayerCore.Tests
             File.Copy(TestLab.PackSample(), openPath);
             Assert.True(Player.LoadCourseware(openPath));
             var current = Player.CourseMgr.CourseModel;
-            current.Report.DeleteReport(ReportGuid);
-            Assert.True(current.StepRule.DeleteStep(ConnectStepGuid));
+            current.Report.DeleteReport(Sample.Report);
+            Assert.True(current.StepRule.DeleteStep(Sample.ConnectStep));
 
             CourseModel parsed = null;
             Player.ParseCourseware(TestLab.PackSample(), m => parsed = m, null);
             Assert.True(TestLab.Until(() => parsed != null));
-            Assert.NotNull(parsed.Report.GetReport(ReportGuid));
+            Assert.NotNull(parsed.Report.GetReport(Sample.Report));
 
-            var dst = TestLab.NewTempDir();
-            bool? saved = null;
-            Player.SaveCourseware(dst, "EditedCircuit", ok => saved = ok, null, null);
-            Assert.True(TestLab.Until(() => saved.HasValue));
-            Assert.True(Player.LoadCourseware(Path.Combine(dst, "EditedCircuit.lab")));
+            Assert.True(Player.LoadCourseware(TestLab.Save(TestLab.NewTempDir(), "EditedCircuit")));
             Assert.Empty(Player.CourseMgr.CourseModel.Report.Reports);
             Assert.Equal(new[] { "闭合开关" }, Player.CourseMgr.CourseModel.StepRule.Steps.Select(s => s.StepTitle));
         }
@@ -177,25 +165,25 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.Equal(Enumerable.Repeat("dstDirPath or fileName for saving courseware is null or empty", 2), errors);
 
             model.Settings.Common.XianShiDuShu = false;
-            model.CurScene.EquipTemplateList.GetEquipTemplate(BatteryTemplateGuid).NumCount = 5;
+            model.CurScene.EquipTemplateList.GetEquipTemplate(Sample.BatteryTemplate).NumCount = 5;
             model.ExperData.ChartData = "{\"Type\":\"Bar\"}";
-            var step = model.StepRule.GetStep(ConnectStepGuid);
+            var step = model.StepRule.GetStep(Sample.ConnectStep);
             step.StepTitle = "接好电路";
             Assert.True(model.StepRule.ModifyStep(step));
-            var report = model.Report.GetReport(ReportGuid);
+            var report = model.Report.GetReport(Sample.Report);
             report.StepTitle = "开关闭合以后";
             model.Report.ModifyReport(report);
-            model.CopyEquipExparam(BatteryGuid, SwitchGuid);
-            var beaker = model.CurScene.EquipObjectList.GetEquipObject(BeakerGuid);
-            model.CurScene.EquipObjectList.UpdateEquipObject(beaker, SceneEditCommand.LabObjDelete.ToString(), BeakerGuid);
-            var battery = Singleton<LabObjectManager>.Instance.GetLabObjGoByID(BatteryGuid);
+            model.CopyEquipExparam(Sample.Battery, Sample.Switch);
+            var beaker = model.CurScene.EquipObjectList.GetEquipObject(Sample.Beaker);
+            model.CurScene.EquipObjectList.UpdateEquipObject(beaker, SceneEditCommand.LabObjDelete.ToString(), Sample.Beaker);
+            var battery = Singleton<LabObjectManager>.Instance.GetLabObjGoByID(Sample.Battery);
             battery.transform.position += new UnityEngine.Vector3(0.2f, 0, 0);
             var movedTo = battery.transform.position;
             Assert.True(model.IsDirty);
 
             // the application's Lua runtime hands the equipment's current state to the save
             var lua = TestLab.Resolve<IVLabLuaListener>();
-            Func<string, string> luaState = guid => guid == SwitchGuid ? "{\"LuaData\":{\"objectData\":{\"IsClosed\":true}}}" : string.Empty;
+            Func<string, string> luaState = guid => guid == Sample.Switch ? "{\"LuaData\":{\"objectData\":{\"IsClosed\":true}}}" : string.Empty;
             var progress = new List<float>();
             bool? saved = null;
             lua.AddListenerOnGetEquipDataByID(luaState);
@@ -221,18 +209,18 @@ namespace RalvoRo.PlayerCore.Tests
             var reopened = TestLab.Open(savedPath);
             Assert.False(reopened.Settings.Common.XianShiDuShu);
             Assert.Equal("Physics", reopened.Settings.Common.Subject);
-            Assert.Equal(5, reopened.CurScene.EquipTemplateList.GetEquipTemplate(BatteryTemplateGuid).NumCount);
+            Assert.Equal(5, reopened.CurScene.EquipTemplateList.GetEquipTemplate(Sample.BatteryTemplate).NumCount);
             Assert.Equal("{\"Type\":\"Bar\"}", reopened.ExperData.ChartData);
             Assert.Equal(new[] { "table-voltage" }, reopened.ExperData.PageTableIds);
             Assert.Equal(new[] { "接好电路", "闭合开关" }, reopened.StepRule.Steps.Select(s => s.StepTitle));
-            Assert.Equal("开关闭合以后", reopened.Report.GetReport(ReportGuid).StepTitle);
-            Assert.Equal("True", ParaDataEditorManager.Instance.GetValue(SwitchGuid, "Voltage", "IsShow"));
-            Assert.Equal(movedTo, Singleton<LabObjectManager>.Instance.GetLabObjGoByID(BatteryGuid).transform.position);
+            Assert.Equal("开关闭合以后", reopened.Report.GetReport(Sample.Report).StepTitle);
+            Assert.Equal("True", ParaDataEditorManager.Instance.GetValue(Sample.Switch, "Voltage", "IsShow"));
+            Assert.Equal(movedTo, Singleton<LabObjectManager>.Instance.GetLabObjGoByID(Sample.Battery).transform.position);
             var objects = reopened.CurScene.EquipObjectList;
-            Assert.Equal(new[] { BatteryGuid, SwitchGuid, BulbGuid }, objects.GetAllEquipObjects().Select(o => o.GUID).OrderBy(SampleOrder));
-            Assert.Equal(HolderGuid, objects.GetEquipObject(BulbGuid).GetAllSlaves().Single().GUID);
-            Assert.True(objects.GetEquipObject(SwitchGuid).IsFixed);
-            Assert.True((bool)objects.GetEquipObject(SwitchGuid).BaseJsonData["LuaData"]["objectData"]["IsClosed"]);
+            Assert.Equal(new[] { Sample.Battery, Sample.Switch, Sample.Bulb }, objects.GetAllEquipObjects().Select(o => o.GUID).OrderBy(SampleOrder));
+            Assert.Equal(Sample.LampHolder, objects.GetEquipObject(Sample.Bulb).GetAllSlaves().Single().GUID);
+            Assert.True(objects.GetEquipObject(Sample.Switch).IsFixed);
+            Assert.True((bool)objects.GetEquipObject(Sample.Switch).BaseJsonData["LuaData"]["objectData"]["IsClosed"]);
             Assert.Equal(4, reopened.CurScene.EquipTemplateList.EquipTemplatesCount);
         }
 
@@ -261,16 +249,10 @@ namespace RalvoRo.PlayerCore.Tests
             model.CurScene.EquipObjectList.UpdateEquipObject(equip, SceneEditCommand.EquipToScene.ToString(), guid);
             Assert.True(model.IsDirty);
 
-            var dst = TestLab.NewTempDir();
-            bool? saved = null;
-            string error = null;
-            manager.SaveCourseware(dst, "BlankCircuit", ok => saved = ok, null, e => error = e);
-            Assert.True(TestLab.Until(() => saved.HasValue || error != null));
-            Assert.Null(error);
-            Assert.True(saved.Value);
+            var labPath = TestLab.Save(TestLab.NewTempDir(), "BlankCircuit");
 
             TestLab.EnterPlayer();
-            var reopened = TestLab.Open(Path.Combine(dst, "BlankCircuit.lab"));
+            var reopened = TestLab.Open(labPath);
             Assert.Equal("BlankCircuit", reopened.LabName);
             Assert.Equal(template.GUID, reopened.CurScene.EquipTemplateList.GetAllEquipTemplates().Single().GUID);
             var reopenedEquip = reopened.CurScene.EquipObjectList.GetAllEquipObjects().Single();
@@ -322,9 +304,9 @@ namespace RalvoRo.PlayerCore.Tests
             var byCode = manager.CreateEquipObject("DryBattery", 101);
             AssertBaseJson(byCode.EquipData, byCode.GUID, 101, true, "DryBatteryAgent", "E", "E2", "干电池");
 
-            var template = manager.CourseModel.CurScene.EquipTemplateList.GetEquipTemplate(BatteryTemplateGuid);
+            var template = manager.CourseModel.CurScene.EquipTemplateList.GetEquipTemplate(Sample.BatteryTemplate);
             var fromTemplate = manager.CreateEquipObject("5a5a5a5a-0000-4000-8000-000000000002", template, "DryBattery", 101);
-            Assert.Equal(BatteryTemplateGuid, fromTemplate.TemplateGUID);
+            Assert.Equal(Sample.BatteryTemplate, fromTemplate.TemplateGUID);
             AssertBaseJson(fromTemplate.EquipData, "5a5a5a5a-0000-4000-8000-000000000002", 101, false, "DryBatteryAgent", "E", "E2", "干电池");
             Assert.Equal(1.5, (double)fromTemplate.EquipData.BaseJsonData["LuaData"]["objectData"]["Voltage"]);
 
@@ -356,20 +338,20 @@ namespace RalvoRo.PlayerCore.Tests
             var manager = Manager;
             Assert.True(manager.LoadCourseware(TestLab.PackSample()));
             var scene = manager.CourseModel.CurScene;
-            var battery = scene.EquipObjectList.GetEquipObject(BatteryGuid).EquipData;
-            var batteryTemplate = scene.EquipTemplateList.GetEquipTemplate(BatteryTemplateGuid);
+            var battery = scene.EquipObjectList.GetEquipObject(Sample.Battery).EquipData;
+            var batteryTemplate = scene.EquipTemplateList.GetEquipTemplate(Sample.BatteryTemplate);
 
             Assert.True(manager.CheckEquipDataSame(battery, battery));
             Assert.True(manager.CheckEquipDataSame(battery, batteryTemplate.EquipData));
             Assert.False(manager.CheckEquipDataSame(battery, null));
-            Assert.False(manager.CheckEquipDataSame(battery, scene.EquipObjectList.GetEquipObject(SwitchGuid).EquipData));
+            Assert.False(manager.CheckEquipDataSame(battery, scene.EquipObjectList.GetEquipObject(Sample.Switch).EquipData));
             Assert.False(manager.CheckEquipDataSame(battery, manager.CreateEquipObject("DryBattery", 101).EquipData));
-            var beaker = scene.EquipObjectList.GetEquipObject(BeakerGuid).EquipData;
+            var beaker = scene.EquipObjectList.GetEquipObject(Sample.Beaker).EquipData;
             Assert.False(manager.CheckEquipDataSame(beaker, manager.CreateEquipObject("Beaker", 104).EquipData));
 
             var copy = manager.CreateEquipObject(Guid.NewGuid().ToString(), batteryTemplate, "DryBattery", 101);
             Assert.False(manager.CheckEquipDataSame(battery, copy.EquipData));
-            manager.CourseModel.CopyEquipExparam(BatteryGuid, copy.GUID);
+            manager.CourseModel.CopyEquipExparam(Sample.Battery, copy.GUID);
             Assert.True(manager.CheckEquipDataSame(battery, copy.EquipData));
         }
 
@@ -417,9 +399,7 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.Equal(expected, fromSample.Select(e => e.EquipTypeID).OrderBy(i => i));
             Assert.Equal("LampHolder", fromSample.Single(e => e.EquipTypeID == 201).EquipCode);
 
-            bool? saved = null;
-            Player.SaveCourseware(TestLab.NewTempDir(), "ResolvedCircuit", ok => saved = ok, null, null);
-            Assert.True(TestLab.Until(() => saved.HasValue));
+            TestLab.Save(TestLab.NewTempDir(), "ResolvedCircuit");
             var fromSaved = LabFileHelper.ResolveEquipmentsFromFile(Player.CourseMgr.CourseModel.LabDataFilePath);
             Assert.Equal(expected, fromSaved.Select(e => e.EquipTypeID).OrderBy(i => i));
         }
@@ -437,31 +417,31 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.True(model.Settings.Common.XianShiDuShu);
             Assert.True(model.Settings.Circuit.XianShiDaoXianDianLiu);
             Assert.Equal(9.8f, model.Settings.Mechanics.ZhongLiJiaSuDu);
-            Assert.True(model.Settings.Chemistry.GetChemContainerShowState(BeakerGuid));
+            Assert.True(model.Settings.Chemistry.GetChemContainerShowState(Sample.Beaker));
             Assert.Equal(1, model.CurScene.ID);
             Assert.Equal(45f, model.CurScene.CameraSetting.FieldOfView);
             AssertSampleEquipment(model.CurScene);
             if (withEditorData)
             {
-                Assert.Equal("True", ParaDataEditorManager.Instance.GetValue(BatteryGuid, "Voltage", "IsEditor"));
+                Assert.Equal("True", ParaDataEditorManager.Instance.GetValue(Sample.Battery, "Voltage", "IsEditor"));
             }
             Assert.Equal(new[] { "table-voltage" }, model.ExperData.PageTableIds);
             Assert.Contains("Points", model.ExperData.ChartData);
             Assert.Equal(new[] { "连接电路", "闭合开关" }, model.StepRule.Steps.Select(s => s.StepTitle));
-            Assert.Equal("闭合开关", model.Report.GetReport(ReportGuid).StepTitle);
-            Assert.Equal(2, model.Report.GetReport(ReportGuid).Questions.Single().AnswersCount);
+            Assert.Equal("闭合开关", model.Report.GetReport(Sample.Report).StepTitle);
+            Assert.Equal(2, model.Report.GetReport(Sample.Report).Questions.Single().AnswersCount);
         }
 
         private static void AssertSampleEquipment(CourseScene scene)
         {
             var objects = scene.EquipObjectList.GetAllEquipObjects().OrderBy(o => SampleOrder(o.GUID)).ToList();
-            Assert.Equal(new[] { BatteryGuid, SwitchGuid, BulbGuid, BeakerGuid }, objects.Select(o => o.GUID));
+            Assert.Equal(new[] { Sample.Battery, Sample.Switch, Sample.Bulb, Sample.Beaker }, objects.Select(o => o.GUID));
             Assert.Equal(new[] { "DryBattery", "Switch", "SmallBulb", "Beaker" }, objects.Select(o => o.EquipCode));
             Assert.Equal(new[] { false, true, false, false }, objects.Select(o => o.IsFixed));
-            Assert.Equal(HolderGuid, objects[2].GetAllSlaves().Single().GUID);
+            Assert.Equal(Sample.LampHolder, objects[2].GetAllSlaves().Single().GUID);
             Assert.Equal("LampHolder", objects[2].GetAllSlaves().Single().EquipCode);
             Assert.Equal("NaClSolution", objects[3].DrugCfg.Code);
-            Assert.Equal(BatteryTemplateGuid, objects[0].TemplateGUID);
+            Assert.Equal(Sample.BatteryTemplate, objects[0].TemplateGUID);
             var templates = scene.EquipTemplateList.GetAllEquipTemplates().ToList();
             Assert.Equal(new[] { "Beaker", "DryBattery", "SmallBulb", "Switch" }, templates.Select(t => t.EquipCode).OrderBy(c => c));
             Assert.True(scene.EquipTemplateList.GetEquipTemplate(104).IsNotLimit);
@@ -469,7 +449,7 @@ namespace RalvoRo.PlayerCore.Tests
 
         private static int SampleOrder(string guid)
         {
-            return Array.IndexOf(new[] { BatteryGuid, SwitchGuid, BulbGuid, BeakerGuid }, guid);
+            return Array.IndexOf(new[] { Sample.Battery, Sample.Switch, Sample.Bulb, Sample.Beaker }, guid);
         }
 
         private static void AssertBaseJson(CourseEquipData data, string guid, int typeId, bool newCreate,

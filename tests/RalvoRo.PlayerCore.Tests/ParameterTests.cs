@@ -23,7 +23,6 @@ namespace RalvoRo.PlayerCore.Tests
     public class ParameterTests
     {
         // The sample's DryBattery on the table; ParaDataConf.json gives its "Voltage" IsShow/IsEditor "True".
-        private const string BatteryGuid = "3a46a40d-a64f-4326-91ce-b09143be683d";
         private const string BatteryEntity = "1001";
 
         private class Receiver : IMsgReceiver
@@ -56,7 +55,7 @@ namespace RalvoRo.PlayerCore.Tests
         private static CourseModel OpenSampleWithBattery()
         {
             var model = TestLab.OpenSample();
-            var id = new LabObjectId { entityID = BatteryEntity, guid = BatteryGuid };
+            var id = new LabObjectId { entityID = BatteryEntity, guid = Sample.Battery };
             VLabMsgUtil.SendMsgByChannel(MsgChannel.Outside, "Create", id);
             return model;
         }
@@ -142,7 +141,7 @@ namespace RalvoRo.PlayerCore.Tests
             var mgr = TestLab.Resolve<IVLabParameterMgr>();
 
             var param = mgr.GetParams(BatteryEntity);
-            Assert.Equal(BatteryGuid, param.ID);
+            Assert.Equal(Sample.Battery, param.ID);
             Assert.Equal("干电池", param.LabObjectName);
             Assert.Equal("101", param.LabObjectType);
             Assert.True(param.CanDelete);
@@ -171,8 +170,8 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.Equal("5号", size.GetTypeName());
             Assert.Equal(new[] { "+", "-" }, Assert.IsType<CheckValuePara>(values[6]).DisplayValue);
 
-            var byGuid = mgr.GetParamByGuid(BatteryGuid);
-            Assert.Equal(BatteryGuid, byGuid.ID);
+            var byGuid = mgr.GetParamByGuid(Sample.Battery);
+            Assert.Equal(Sample.Battery, byGuid.ID);
             Assert.Equal(7, byGuid.ValueParas.Length);
 
             asked.Clear();
@@ -202,8 +201,8 @@ namespace RalvoRo.PlayerCore.Tests
             mgr.SetParams(BatteryEntity, "Voltage", "3");
             mgr.SetParam(operate);
             mgr.SetParam(new[] { BatteryEntity, "Reset" });
-            mgr.OnEquipInteractted(BatteryGuid, "Voltage", "3");
-            mgr.OnEquipInteractted(new[] { BatteryGuid, "Reset" });
+            mgr.OnEquipInteractted(Sample.Battery, "Voltage", "3");
+            mgr.OnEquipInteractted(new[] { Sample.Battery, "Reset" });
             data.RemoveListenerOnSetElementParams((id, key, value) => { });
             mgr.SetParams(BatteryEntity, "Voltage", "2");
             data.RemoveListenerOnSetElementParams(onSet);
@@ -214,8 +213,8 @@ namespace RalvoRo.PlayerCore.Tests
                 "set 1001 Voltage=3",
                 "operate {\"Voltage\":\"3\"}",
                 "operate [\"1001\",\"Reset\"]",
-                "interact [\"" + BatteryGuid + "\",\"Voltage\",\"3\"]",
-                "interact [\"" + BatteryGuid + "\",\"Reset\"]",
+                "interact [\"" + Sample.Battery + "\",\"Voltage\",\"3\"]",
+                "interact [\"" + Sample.Battery + "\",\"Reset\"]",
                 "set 1001 Voltage=2",
             }, heard);
         }
@@ -330,16 +329,16 @@ namespace RalvoRo.PlayerCore.Tests
             data.AddListenerOnGetObserveCameraBackgroundColor(id => new Color(0.2f, 0.3f, 0.4f, 1f));
 
             ui.DoubleClickLabObj(BatteryEntity);
-            ui.LockButtonClick(BatteryGuid);
+            ui.LockButtonClick(Sample.Battery);
             ui.ObserveTarget(BatteryEntity);
             ui.SwitchBestViewTarget(BatteryEntity);
             data.ClickEmpty();
             ui.RemoveListenerDoubleClickLabObj(onDoubleClick);
             ui.RemoveListenerOnLockButtonClick(onLock);
             ui.DoubleClickLabObj(BatteryEntity);
-            ui.LockButtonClick(BatteryGuid);
+            ui.LockButtonClick(Sample.Battery);
 
-            Assert.Equal(new[] { "double 1001", "lock " + BatteryGuid, "observe 1001", "bestView 1001", "clickEmpty" },
+            Assert.Equal(new[] { "double 1001", "lock " + Sample.Battery, "observe 1001", "bestView 1001", "clickEmpty" },
                 heard);
             Assert.True(ui.IsBestAgnleState(BatteryEntity));
             Assert.False(ui.IsBestAgnleState("1002"));
@@ -396,10 +395,10 @@ namespace RalvoRo.PlayerCore.Tests
         {
             var model = TestLab.OpenSample();
             var editor = ParaDataEditorManager.Instance;
-            Assert.Equal("True", editor.GetValue(BatteryGuid, "Voltage", "IsEditor"));
+            Assert.Equal("True", editor.GetValue(Sample.Battery, "Voltage", "IsEditor"));
             string copyGuid = Guid.NewGuid().ToString();
 
-            model.CopyEquipExparam(BatteryGuid, copyGuid);
+            model.CopyEquipExparam(Sample.Battery, copyGuid);
             Assert.Equal("True", editor.GetValue(copyGuid, "Voltage", "IsShow"));
             // the player (ApplicationType.PlayerCore) may not edit: only the PC editor does
             Assert.False(model.SetEquipExparamValue(copyGuid, "Voltage", "IsEditor", "False"));
@@ -418,17 +417,10 @@ namespace RalvoRo.PlayerCore.Tests
             }
             Assert.Equal("False", editor.GetValue(copyGuid, "Voltage", "IsEditor"));
 
-            var dstDir = TestLab.NewTempDir();
-            string labName = "Saved" + Guid.NewGuid().ToString("N");
-            bool? saved = null;
-            string error = null;
-            TestLab.Resolve<ICoursewareManager>().SaveCourseware(dstDir, labName, ok => saved = ok, null, e => error = e);
-            Assert.True(TestLab.Until(() => saved.HasValue || error != null), "the courseware was not saved in time");
-            Assert.Null(error);
-            Assert.True(saved);
+            var labPath = TestLab.Save(TestLab.NewTempDir(), "Saved" + Guid.NewGuid().ToString("N"));
 
             JObject conf;
-            using (var lab = ZipFile.OpenRead(Path.Combine(dstDir, labName + ".lab")))
+            using (var lab = ZipFile.OpenRead(labPath))
             using (var reader = new StreamReader(lab.GetEntry(ParaDataEditorManager.CONFIG_FILE_NAME).Open()))
             {
                 conf = JObject.Parse(reader.ReadToEnd());
@@ -437,8 +429,8 @@ namespace RalvoRo.PlayerCore.Tests
                 + string.Join(",", row["list"].Select(flag => (string)flag["m_key"] + "=" + (string)flag["m_value"]))).ToArray();
             Assert.Equal(new[]
             {
-                "4500adbe-b462-4e3a-bf84-e5d23b881644/Voltage:IsShow=True,IsEditor=True",
-                BatteryGuid + "/Voltage:IsShow=True,IsEditor=True",
+                Sample.BatteryTemplate + "/Voltage:IsShow=True,IsEditor=True",
+                Sample.Battery + "/Voltage:IsShow=True,IsEditor=True",
                 copyGuid + "/Voltage:IsShow=True,IsEditor=False",
                 copyGuid + "/InternalResistance:IsShow=False",
             }, rows);

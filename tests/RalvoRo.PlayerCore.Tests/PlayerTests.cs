@@ -41,14 +41,11 @@ namespace RalvoRo.PlayerCore.Tests
 
     public class PlayerTests : IMsgReceiver
     {
-        private const string BatteryGuid = "3a46a40d-a64f-4326-91ce-b09143be683d";
-        private const string BulbGuid = "60840cb4-845f-47e1-891b-cb562cbde91c";
-        private const string LampHolderGuid = "3ad3e8df-1d39-4bbc-938b-b50639be24b0";
 
         /// <summary> The sample's equipment objects and their slave, in the order of the file. </summary>
         private static readonly string[] FileGuids =
         {
-            BatteryGuid, "6432918f-6a04-4983-94d5-fb5a5f7ab48a", BulbGuid, LampHolderGuid, "1e252965-664c-4cdc-b121-0bb05f80c90f",
+            Sample.Battery, Sample.Switch, Sample.Bulb, Sample.LampHolder, Sample.Beaker,
         };
 
         private static readonly string[] OpenEvents =
@@ -153,7 +150,7 @@ namespace RalvoRo.PlayerCore.Tests
                 Assert.True(go.transform.position == data.Position, data.EquipCode);
                 Assert.True(go.transform.rotation == data.LocalRotation, data.EquipCode);
             }
-            var battery = LabObjectManager.Instance.GetLabObjGoByID(BatteryGuid).transform;
+            var battery = LabObjectManager.Instance.GetLabObjGoByID(Sample.Battery).transform;
             Assert.True(battery.position == new Vector3(-0.3f, 0.8f, 0.1f));
             Assert.True(battery.rotation == Quaternion.Euler(0, 30, 0));
 
@@ -462,7 +459,7 @@ namespace RalvoRo.PlayerCore.Tests
             string slaveGuid = null;
             GameObject slaveGo = null;
             string slaveJson = null;
-            sceneMgr.CreateSlaveEquipment(BulbGuid, "LampHolder", 201, "{\"SlaveType\":0,\"SlaveDelStrategy\":0,\"DelStrategy\":1}", (guid, go, json) =>
+            sceneMgr.CreateSlaveEquipment(Sample.Bulb, "LampHolder", 201, "{\"SlaveType\":0,\"SlaveDelStrategy\":0,\"DelStrategy\":1}", (guid, go, json) =>
             {
                 slaveGuid = guid;
                 slaveGo = go;
@@ -471,8 +468,8 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.NotNull(slaveGuid);
             Assert.Same(slaveGo, LabObjectManager.Instance.GetLabObjGoByID(slaveGuid));
             Assert.Equal("1", (string)JsonMapper.ToObject(slaveJson)["LuaData"]["CompositeId"]);
-            var bulb = model.CurScene.EquipObjectList.GetEquipObject(BulbGuid);
-            Assert.Equal(new[] { LampHolderGuid, slaveGuid }, bulb.GetAllSlaves().Select(s => s.GUID));
+            var bulb = model.CurScene.EquipObjectList.GetEquipObject(Sample.Bulb);
+            Assert.Equal(new[] { Sample.LampHolder, slaveGuid }, bulb.GetAllSlaves().Select(s => s.GUID));
         }
 
         [Fact]
@@ -483,7 +480,7 @@ namespace RalvoRo.PlayerCore.Tests
             var scene = TestLab.Player.CourseMgr.CourseModel.CurScene;
             int keys = LabObjectManager.Instance.GetAllKeys().Count;
             int objects = scene.EquipObjectList.GetAllEquipObjects().Count();
-            int slaves = scene.EquipObjectList.GetEquipObject(BulbGuid).GetAllSlaves().Count;
+            int slaves = scene.EquipObjectList.GetEquipObject(Sample.Bulb).GetAllSlaves().Count;
             int calls = 0;
             var asyncResults = new List<GameObject>();
             OnCreateEquipment onCreate = (guid, code, typeId, luaData, labGuid) => { calls++; return guid; };
@@ -495,7 +492,7 @@ namespace RalvoRo.PlayerCore.Tests
                     sceneMgr.CreateEquipment("refused", code, LuaData(0, 0, 0), "", (guid, go) => calls++);
                     sceneMgr.CreateEquipmentWithAgentType("refused", code, 101, LuaData(0, 0, 0), "", (guid, go) => calls++);
                     sceneMgr.CreateEquipmentWithExtData("refused", code, 101, "{}", (guid, go, json) => calls++);
-                    sceneMgr.CreateSlaveEquipment(BulbGuid, code, 201, "{}", (guid, go, json) => calls++);
+                    sceneMgr.CreateSlaveEquipment(Sample.Bulb, code, 201, "{}", (guid, go, json) => calls++);
                     sceneMgr.CreateEquipmentByCodeAsync(code, go => asyncResults.Add(go));
                 }
                 Assert.Equal("", sceneMgr.CreateEquipmentByCode("refused", "DryBattery", 101, null, "", true));
@@ -509,7 +506,7 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.Equal(new GameObject[] { null, null }, asyncResults);
             Assert.Equal(keys, LabObjectManager.Instance.GetAllKeys().Count);
             Assert.Equal(objects, scene.EquipObjectList.GetAllEquipObjects().Count());
-            Assert.Equal(slaves, scene.EquipObjectList.GetEquipObject(BulbGuid).GetAllSlaves().Count);
+            Assert.Equal(slaves, scene.EquipObjectList.GetEquipObject(Sample.Bulb).GetAllSlaves().Count);
         }
 
         [Fact]
@@ -522,18 +519,18 @@ namespace RalvoRo.PlayerCore.Tests
             MsgBus.GetChannel(MsgChannel.UI).Register(this, "ResetLabObject", (name, content) => messages.Add(name));
             try
             {
-                var battery = LabObjectManager.Instance.GetLabObjGoByID(BatteryGuid);
-                Assert.Same(battery, sceneMgr.GetObjectByGuid(BatteryGuid));
+                var battery = LabObjectManager.Instance.GetLabObjGoByID(Sample.Battery);
+                Assert.Same(battery, sceneMgr.GetObjectByGuid(Sample.Battery));
                 Assert.Null(sceneMgr.GetObjectByGuid("unknown"));
 
-                Assert.Equal(new[] { BatteryGuid }, sceneMgr.DestroyLabObject(new[] { BatteryGuid }));
+                Assert.Equal(new[] { Sample.Battery }, sceneMgr.DestroyLabObject(new[] { Sample.Battery }));
                 Assert.Empty(sceneMgr.DestroyLabObject(null));
                 TestLab.Frames(1);
                 Assert.True(battery == null);
-                Assert.Null(LabObjectManager.Instance.GetLabObjGoByID(BatteryGuid));
-                Assert.Null(sceneMgr.GetObjectByGuid(BatteryGuid));
+                Assert.Null(LabObjectManager.Instance.GetLabObjGoByID(Sample.Battery));
+                Assert.Null(sceneMgr.GetObjectByGuid(Sample.Battery));
 
-                var rest = AllEquipData(model).Select(d => d.GUID).Where(g => g != BatteryGuid).ToList();
+                var rest = AllEquipData(model).Select(d => d.GUID).Where(g => g != Sample.Battery).ToList();
                 var restGos = rest.Select(g => LabObjectManager.Instance.GetLabObjGoByID(g)).ToList();
                 Assert.Equal(rest.OrderBy(g => g), sceneMgr.DestroyAllLabObject().OrderBy(g => g));
                 Assert.Empty(sceneMgr.DestroyAllLabObject());
@@ -547,7 +544,7 @@ namespace RalvoRo.PlayerCore.Tests
                 MsgBus.GetChannel(MsgChannel.UI).UnRegister(this, "ResetLabObject");
             }
 
-            Assert.Equal(new[] { "DeleteLabObj " + BatteryGuid, "ResetLabObject" }, messages);
+            Assert.Equal(new[] { "DeleteLabObj " + Sample.Battery, "ResetLabObject" }, messages);
         }
 
         [Fact]
@@ -555,15 +552,15 @@ namespace RalvoRo.PlayerCore.Tests
         {
             TestLab.OpenSample();
             var objects = LabObjectManager.Instance;
-            var bulb = objects.GetLabObjGoByID(BulbGuid);
-            Assert.Equal(BulbGuid, objects.GetLabObjGuidByInstanceId(bulb.GetInstanceID()));
+            var bulb = objects.GetLabObjGoByID(Sample.Bulb);
+            Assert.Equal(Sample.Bulb, objects.GetLabObjGuidByInstanceId(bulb.GetInstanceID()));
             Assert.Equal("", objects.GetLabObjGuidByInstanceId(-1));
-            Assert.Equal(103, objects.GetLabObjectType(BulbGuid));
+            Assert.Equal(103, objects.GetLabObjectType(Sample.Bulb));
             Assert.Equal("烧杯", (string)objects.GetJsonData(104)["ObjName"]);
             Assert.Null(objects.GetJsonData(999));
             Assert.Equal(5, objects.GetLabObjectCount());
             Assert.Equal(4, objects.GetLabObjectCount(false));
-            Assert.Equal(new[] { BulbGuid }, objects.GetLabObjGos(new List<string> { BulbGuid, "unknown" }).Keys);
+            Assert.Equal(new[] { Sample.Bulb }, objects.GetLabObjGos(new List<string> { Sample.Bulb, "unknown" }).Keys);
             Assert.Single(objects.GetAllJsonDatas("E"));
             Assert.Equal(2, objects.FindJsonDatas(x => x["LuaData"].ContainsKey("CompositeId")).Count);
 
@@ -576,7 +573,7 @@ namespace RalvoRo.PlayerCore.Tests
             luaData["ObjName"] = "干电池1";
             TestLab.Resolve<ILabSceneMgr>().CreateEquipment("third-battery", "DryBattery", luaData, "", null);
             Assert.Equal("E2", LabObjectNumberManager.CalcualteNumber("E"));
-            Assert.Equal(1, objects.GetEquipSerailNum(BatteryGuid));
+            Assert.Equal(1, objects.GetEquipSerailNum(Sample.Battery));
             Assert.Equal(2, objects.GetEquipSerailNum("third-battery"));
             Assert.Equal("干电池2", LabObjectNumberManager.CalcualteObjectNumber("干电池", "101"));
         }
@@ -711,10 +708,10 @@ namespace RalvoRo.PlayerCore.Tests
 
             Assert.Equal(2, normal.StepRule.Steps.Count);
             Assert.Single(normal.Report.Reports);
-            Assert.Equal("干电池", (string)normal.CurScene.EquipObjectList.GetEquipObject(BatteryGuid).BaseJsonData["ObjName"]);
+            Assert.Equal("干电池", (string)normal.CurScene.EquipObjectList.GetEquipObject(Sample.Battery).BaseJsonData["ObjName"]);
             Assert.Null(debug.StepRule);
             Assert.Null(debug.Report);
-            Assert.Equal("干电池2", (string)debug.CurScene.EquipObjectList.GetEquipObject(BatteryGuid).BaseJsonData["ObjName"]);
+            Assert.Equal("干电池2", (string)debug.CurScene.EquipObjectList.GetEquipObject(Sample.Battery).BaseJsonData["ObjName"]);
         }
 
         private static CourseModel Parse(string labPath)
