@@ -51,7 +51,8 @@ namespace PlayerHost
         }
 
         /// <summary>
-        /// The application's Lua runtime makes an agent for each equipment object the player tells it about.
+        /// The application's Lua runtime makes an agent for each equipment object the player tells it about, and
+        /// destroys the lab objects when the player clears its course objects.
         /// </summary>
         private static void AttachLuaRuntime()
         {
@@ -62,6 +63,8 @@ namespace PlayerHost
             luaRuntimeAttached = true;
             DependencyInjection.Container.Resolve<IVLabLuaListener>().AddListenerOnEquipCreated((guid, typeId, luaData) =>
                 AgentSystem.AgentSystem.singleton.manager.Register(guid, Singleton<LabObjectManager>.Instance.GetLabObjGoByID(guid)));
+            var labSceneMgr = DependencyInjection.Container.Resolve<ILabSceneMgr>();
+            labSceneMgr.AddListenerOnDestroyAllLabObject(labSceneMgr.DestroyAllLabObject);
         }
 
         /// <summary>

@@ -264,6 +264,12 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.Equal(0f, Vector3.Distance(homePosition, Cam.position), 4);
             Assert.Equal(1f, Math.Abs(Quaternion.Dot(homeRotation, Cam.rotation)), 5);
             Assert.Equal(45f, TestLab.Scene.FreeModeCamera.fieldOfView);
+
+            // MoveToElement stands 1.3 back from the element along the same fixed view
+            control.MoveToElement(beaker);
+            TestLab.Frames(2);
+            Assert.InRange(AngleOffAxis(beaker.position), 0f, 1f);
+            Assert.Equal(1.3f, Vector3.Distance(Cam.position, beaker.position), 3);
         }
 
         [Fact]

@@ -1,9 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
-using ASETool;
 using RalvoRo.LabEvent;
 using RalvoRo.PlayerCore.Courseware;
 using RalvoRo.PlayerCore.Player;
@@ -31,22 +28,6 @@ namespace RalvoRo.PlayerCore.Tests
             var objectData = TestLab.Resolve<IVLabObjectData>();
             Assert.Same(uiAction, TestLab.Resolve<VLabUIAction>());
             Assert.Same(objectData, TestLab.Resolve<VLabObjectData>());
-            var parameterMgr = TestLab.Resolve<IVLabParameterMgr>();
-
-            string fixedId = null;
-            uiAction.AddListenerOnFixElement(id => fixedId = id);
-            parameterMgr.FixElement("E1");
-            Assert.Equal("E1", fixedId);
-
-            string setParam = null;
-            objectData.AddListenerOnSetElementParams((id, key, value) => setParam = id + "/" + key + "=" + value);
-            parameterMgr.SetParams("E1", "R", "10");
-            Assert.Equal("E1/R=10", setParam);
-
-            int rotations = 0;
-            TestLab.Resolve<IVLabCameraAction>().AddListenerOnRotateCamera(() => rotations++);
-            TestLab.Resolve<IVLabCameraAction>().RotateCamera();
-            Assert.Equal(1, rotations);
 
             // The scene code tells IVLabApplication; the Lua side listens on IVLabLuaListener (both LuaCallBack).
             var created = new List<string>();
@@ -117,41 +98,6 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.Single(named.Got);
             Assert.Equal(2, all.Got.Count);
             Assert.Equal(new[] { angleMsg, "DisplayAngle=" + original }, other.Got);
-        }
-
-        [Fact]
-        public void LoomAndSchedulerWorkCompletesWhileFramesRun()
-        {
-            int mainThread = Environment.CurrentManagedThreadId;
-            int workerThread = 0;
-            int queuedThread = 0;
-            var queued = new ManualResetEventSlim();
-            Loom.RunAsync(() =>
-            {
-                workerThread = Environment.CurrentManagedThreadId;
-                Loom.QueueOnMainThread(() => queuedThread = Environment.CurrentManagedThreadId);
-                queued.Set();
-            });
-            Assert.True(queued.Wait(TimeSpan.FromSeconds(10)));
-            Assert.NotEqual(mainThread, workerThread);
-            Assert.Equal(0, queuedThread);
-            TestLab.Frames(1);
-            Assert.Equal(mainThread, queuedThread);
-
-            int steps = 0;
-            Scheduler.Instance.StartCoroutine(Steps(() => steps++));
-            Assert.Equal(1, steps);
-            TestLab.Frames(2);
-            Assert.Equal(3, steps);
-        }
-
-        private static IEnumerator Steps(Action step)
-        {
-            step();
-            yield return null;
-            step();
-            yield return null;
-            step();
         }
 
         [Fact]

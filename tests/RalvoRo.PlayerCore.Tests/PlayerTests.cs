@@ -99,6 +99,16 @@ namespace RalvoRo.PlayerCore.Tests
             try
             {
                 var center = PlayerScene.DefaultTableCenter;
+                // a play model outside TD..ED falls back to TD, with its table platform
+                var sceneMgr = TestLab.Resolve<ISceneManager>();
+                var table = sceneMgr.TablePlatform;
+                player.EnterPlayer((PlayModel)9, -3, center, PlayerScene.DefaultTableSize, TestLab.Scene.EquipRoot);
+                Assert.Equal(PlayModel.TD, player.CurPlayModel);
+                Assert.Equal(0, player.CustomPlayType);
+                Assert.NotSame(table, sceneMgr.TablePlatform);
+                Assert.Equal(new[] { true }, entered);
+                entered.Clear();
+
                 player.EnterPlayer(PlayModel.TD, 0, center, new Vector2(0, 0.9f), TestLab.Scene.EquipRoot);
                 player.EnterPlayer(PlayModel.TD, 0, center, new Vector2(1.6f, -0.5f), TestLab.Scene.EquipRoot);
                 player.EnterPlayer(PlayModel.TD, 0, center, PlayerScene.DefaultTableSize, null);
@@ -210,6 +220,7 @@ namespace RalvoRo.PlayerCore.Tests
                 Assert.True(TestLab.Until(() => events.Count == OpenEvents.Length));
                 Assert.Equal(OpenEvents, events);
                 Assert.Equal(guids, heard);
+                Assert.Equal(guids.Count, TestLab.Scene.EquipRoot.childCount);
                 var reopened = guids.Select(g => LabObjectManager.Instance.GetLabObjGoByID(g)).ToList();
                 Assert.All(reopened, go => Assert.DoesNotContain(go, before));
                 Assert.True(reopened[0].transform.position == new Vector3(-0.3f, 0.8f, 0.1f));
@@ -220,6 +231,8 @@ namespace RalvoRo.PlayerCore.Tests
                 Assert.True(TestLab.Until(() => rebuilt.HasValue));
                 Assert.True(rebuilt.Value);
                 Assert.Equal(guids, heard);
+                TestLab.Frames(1);
+                Assert.Equal(guids.Count, TestLab.Scene.EquipRoot.childCount);
                 var rebuiltGos = guids.Select(g => LabObjectManager.Instance.GetLabObjGoByID(g)).ToList();
                 Assert.All(rebuiltGos, go => Assert.DoesNotContain(go, reopened));
 
@@ -313,6 +326,8 @@ namespace RalvoRo.PlayerCore.Tests
         {
             TestLab.OpenSample();
             var player = TestLab.Player;
+            var freeCamera = TestLab.Scene.FreeModeCamera;
+            var rig = freeCamera.transform.parent.gameObject;
             var exited = new List<bool>();
             EventHandler<ExitPlayerEventArgs> onExit = (s, e) => exited.Add(e.IsSuccess);
             player.ExitPlayerHandler += onExit;
@@ -324,6 +339,8 @@ namespace RalvoRo.PlayerCore.Tests
             {
                 player.ExitPlayerHandler -= onExit;
             }
+            TestLab.Frames(1);
+            Assert.True(freeCamera == null && rig == null);
 
             Assert.Equal(new[] { true }, exited);
             Assert.False(player.IsWorking);

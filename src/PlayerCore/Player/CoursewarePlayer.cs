@@ -177,6 +177,7 @@ namespace RalvoRo.PlayerCore.Player {
             if (null != closePlayerBeginHandler) {
                 this.closePlayerBeginHandler(this, new ClosePlayerBeginEventArgs());
             }
+            RemoveCameras();
             LabCameraMgr.Instance.UnRegisterCamera(LabCameraType.FreeModeCamera);
             LabCameraMgr.Instance.UnRegisterCamera(LabCameraType.LModeCamera);
             if (null != closePlayerProgressHandler) {
@@ -192,7 +193,6 @@ namespace RalvoRo.PlayerCore.Player {
                 this.exitPlayerHandler(this, new ExitPlayerEventArgs(true));
             }
             ResetPlayer();
-            RemoveCameras();
             if (null != closePlayerProgressHandler) {
                 var args = new ClosePlayerProgressEventArgs(1.0f);
                 this.closePlayerProgressHandler(this, args);
@@ -204,7 +204,7 @@ namespace RalvoRo.PlayerCore.Player {
         }
 
         public void EnterPlayer(PlayModel playModel, int customPlayType, Vector3 tableCenter, Vector2 tableSize, Transform equipRoot) {
-            if (playModel < PlayModel.TD && playModel > PlayModel.ED) {
+            if (playModel < PlayModel.TD || playModel > PlayModel.ED) {
                 playModel = PlayModel.TD;
             }
             this.curPlayModel = playModel;
@@ -249,10 +249,10 @@ namespace RalvoRo.PlayerCore.Player {
             sceneMgr.TablePlatform = null;
             isWorking = false;
             if ((CurPlayModel == PlayModel.TD || CurPlayModel == PlayModel.ED) || PlayerCoreEntry.CoursePlayer.PlayerSettings.IsDebugMode) {
+                RemoveCameras();
                 LabCameraMgr.Instance.UnRegisterCamera(LabCameraType.FreeModeCamera);
                 LabCameraMgr.Instance.UnRegisterCamera(LabCameraType.LModeCamera);
                 ResetPlayer();
-                RemoveCameras();
             }
             if (null != exitPlayerHandler) {
                 this.exitPlayerHandler(this, new ExitPlayerEventArgs(true));

@@ -16,8 +16,8 @@ namespace RalvoRo.PlayerCore.Player
 
         public void MoveToElement(Transform elementTrans)
         {
-            var camPosition = elementTrans.localPosition +
-                Quaternion.Euler(elementTrans.forward) * new Vector3(0, 1.2f, 0.5f);
+            var camPosition = elementTrans.position -
+                Quaternion.Euler(20f, 0f, 0f) * new Vector3(0, 0, 1.3f);
 
             var fixedData = new CameraFixedData(camPosition, Quaternion.Euler(20f, 0f, 0f), 45);
 
