@@ -147,6 +147,7 @@ namespace RalvoRo.PlayerCore.Player
                 {
                     var element = needZoomList[i];
                     var fov = Mathf.Clamp(element.zoomObject.fieldOfView, 25, 90);
+                    LabOperaterDefine.controlCamera.fieldOfView = fov;
                     LabOperaterDefine.fovCamera.fieldOfView = fov;
                 }
 

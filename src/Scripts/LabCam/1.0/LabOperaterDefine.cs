@@ -271,8 +271,7 @@ namespace RalvoRo.PlayerCore.Player
             //单指
             if (Input.touchCount == 1 && !IsPointerOverUIObject(Input.GetTouch(0).position))
             {
-                GameObject target = null;
-                var flag = IsPointerOverTarget(Input.GetTouch(0).position, ref target);
+                var flag = IsPointerOverTarget(Input.GetTouch(0).position, ref currentHandlerTarget);
                 if (Input.GetTouch(0).phase == TouchPhase.Began)
                 {
                     if (!flag)
@@ -288,7 +287,7 @@ namespace RalvoRo.PlayerCore.Player
                 {
                     if (operater.LastOperateType == CameraOperateType.MoveTarget)
                     {
-                        return new CameraOpCheckResult(operater.LastOperateType, controlCamera);
+                        return new CameraOpCheckResult(operater.LastOperateType, currentHandlerTarget);
                     }
 
                     if (operater.LastOperateType == CameraOperateType.RotateCamera

@@ -197,7 +197,7 @@ namespace RalvoRo.PlayerCore.Player
         protected virtual void ZoomCamera(Camera camera, float zoomScale)
         {
             var displace = zoomScale * zoomSpeed * Time.deltaTime;
-            camera.fieldOfView -= displace;
+            camera.fieldOfView = Mathf.Clamp(camera.fieldOfView - displace, MinFov, MaxFov);
             if (needZoomList.Exists(x => x.zoomObject == camera))
             {
                 ZoomIntertiaData data = needZoomList.Find(x => x.zoomObject == camera);
