@@ -168,6 +168,9 @@ namespace RalvoRo.PlayerCore.Tests
                 new[] { cells.DisplayValue, cells.MinValue, cells.MaxValue, cells.StepValue });
             var size = Assert.IsType<RadioValuePara>(values[5]);
             Assert.Equal("5号", size.GetTypeName());
+            var unselected = new RadioValuePara();
+            unselected.SetJsonData(JsonMapper.ToObject("{\"TypeValue\":[\"1\",\"5\"],\"TypeName\":[\"1号\",\"5号\"]}"));
+            Assert.Equal("", unselected.GetTypeName());
             Assert.Equal(new[] { "+", "-" }, Assert.IsType<CheckValuePara>(values[6]).DisplayValue);
 
             var byGuid = mgr.GetParamByGuid(Sample.Battery);

@@ -593,6 +593,37 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.Equal(1, objects.GetEquipSerailNum(Sample.Battery));
             Assert.Equal(2, objects.GetEquipSerailNum("third-battery"));
             Assert.Equal("干电池2", LabObjectNumberManager.CalcualteObjectNumber("干电池", "101"));
+            Assert.Equal(3, LabObjectNumberManager.GetNewNumberImpl(new List<int> { 1, 1, 2 }));
+
+            var fresh = new GameObject("fresh");
+            var added = new GameObject("added");
+            objects.AddLabObjStructs(new Dictionary<string, LabObjectStruct>
+            {
+                { Sample.Bulb, new LabObjectStruct(fresh, null, 1) }, { "added", new LabObjectStruct(added, null, 1) },
+            });
+            Assert.True(bulb == null && fresh != null);
+            Assert.Same(fresh, objects.GetLabObjGoByID(Sample.Bulb));
+            Assert.Same(added, objects.GetLabObjGoByID("added"));
+            objects.AddLabObj("gone", null);
+            objects.HideAll();
+            Assert.False(added.activeSelf);
+        }
+
+        [Fact]
+        public void AVRBuildWithoutEquipmentAndALoadWithoutAPrefabCallBackOnce()
+        {
+            var model = TestLab.OpenSample();
+            EquipObjects(model).ForEach(e => model.CurScene.EquipObjectList.RemoveEquipObject(e.GUID));
+            var player = TestLab.Player;
+            player.EnterPlayer(PlayModel.VR, 0, PlayerScene.DefaultTableCenter, PlayerScene.DefaultTableSize, TestLab.Scene.EquipRoot);
+            var built = new List<bool>();
+            player.BuildCoursewareAsync(built.Add);
+            TestLab.Frames(3);
+            Assert.Equal(new[] { true }, built);
+
+            var loaded = new List<GameObject>();
+            EquipmentLoader.InstantiateGameObject("Missing", null, TestLab.Scene.EquipRoot, loaded.Add);
+            Assert.Equal(new GameObject[] { null }, loaded);
         }
 
         [Fact]

@@ -246,6 +246,9 @@ namespace RalvoRo.PlayerCore.Player {
             sceneMgr.TableCenter = Vector3.zero;
             sceneMgr.TableSize = Vector2.zero;
             sceneMgr.EquipRoot = null;
+            if (null != sceneMgr.TablePlatform) {
+                GameObject.Destroy(sceneMgr.TablePlatform.gameObject);
+            }
             sceneMgr.TablePlatform = null;
             isWorking = false;
             if ((CurPlayModel == PlayModel.TD || CurPlayModel == PlayModel.ED) || PlayerCoreEntry.CoursePlayer.PlayerSettings.IsDebugMode) {

@@ -99,7 +99,7 @@ namespace RalvoRo.PlayerCore.Player
         {
             if (null == equipObjects || count < 1)
             {
-                callback?.Invoke(true);
+                yield break;
             }
             else
             {
@@ -155,7 +155,7 @@ namespace RalvoRo.PlayerCore.Player
         {
             if (null == equipObjects || count < 1)
             {
-                callback?.Invoke(true);
+                yield break;
             }
             else
             {

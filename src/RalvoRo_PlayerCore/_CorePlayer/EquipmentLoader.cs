@@ -195,6 +195,14 @@ namespace RalvoRo.PlayerCore.Player
 
         internal static void InstantiateGameObject(string equipCode, GameObject obj, Transform parent, Action<GameObject> callBack)
         {
+            if (null == obj)
+            {
+                if (callBack != null)
+                {
+                    callBack(null);
+                }
+                return;
+            }
             var go = GameObject.Instantiate(obj);
             go.name = equipCode;
 

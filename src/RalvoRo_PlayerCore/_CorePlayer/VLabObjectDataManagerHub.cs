@@ -18,7 +18,7 @@ namespace RalvoRo.PlayerCore.Player
         private System.Action<string, string, string> onSetElementParams;
         public void AddListenerOnSetElementParams(System.Action<string, string, string> callBack)
         {
-            this.onSetElementParams = callBack;
+            this.onSetElementParams += callBack;
         }
 
         private OnGetElementDatas onGetElementDatas;

@@ -270,7 +270,7 @@ namespace RalvoRo.PlayerCore.Player
                 int index = TypeValue.Length;
                 for (int i = 0; i < TypeValue.Length; i++)
                 {
-                    if (DisplayValue.Equals(TypeValue[i]))
+                    if (string.Equals(DisplayValue, TypeValue[i]))
                     {
                         index = i;
                         break;

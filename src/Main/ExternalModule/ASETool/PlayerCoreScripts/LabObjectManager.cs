@@ -330,7 +330,7 @@ namespace RalvoRo.PlayerCore.Player
         public int GetLabObjectType(string guid)
         {
             var jsonData = GetLabObjJsonData(guid);
-            return jsonData != null ? (int)jsonData["LabObjectType"] : 0;
+            return jsonData != null && jsonData.ContainsKey("LabObjectType") ? (int)jsonData["LabObjectType"] : 0;
         }
 
         public JsonData GetLabObjJsonData(string guid)
@@ -351,8 +351,12 @@ namespace RalvoRo.PlayerCore.Player
             {
                 if (this.labObjDict.ContainsKey(item.Key) & replaceExisted == true)
                 {
-                    GameObject.DestroyImmediate(item.Value.labObj);
+                    GameObject.DestroyImmediate(this.labObjDict[item.Key].labObj);
                     this.labObjDict[item.Key] = item.Value;
+                }
+                else if (!this.labObjDict.ContainsKey(item.Key))
+                {
+                    this.labObjDict.Add(item.Key, item.Value);
                 }
             }
         }
@@ -395,7 +399,8 @@ namespace RalvoRo.PlayerCore.Player
         {
             foreach (var item in labObjDict)
             {
-                item.Value.labObj.SetActive(visibility);
+                if (item.Value.labObj != null)
+                    item.Value.labObj.SetActive(visibility);
             }
         }
 

@@ -74,7 +74,8 @@ namespace RalvoRo.PlayerCore.Player
 
         internal static int GetNewNumberImpl(List<int> numberList)
         {
-            // 对列表进行排序
+            // 去重后对列表进行排序
+            numberList = numberList.Distinct().ToList();
             numberList.Sort((x, y) => x.CompareTo(y));
 
             for (int i = 0; i < numberList.Count; i++)

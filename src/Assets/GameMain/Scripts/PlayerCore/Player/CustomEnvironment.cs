@@ -96,7 +96,7 @@ namespace RalvoRo.PlayerCore.Player
                 && !(value is bool)
                 && !(value is string))
             {
-                Debug.LogWarningFormat("[CustomEnvironment] unsupported parameter type of {0}", value.GetType().FullName);
+                Debug.LogWarningFormat("[CustomEnvironment] unsupported parameter type of {0}", value?.GetType().FullName);
                 return false;
             }
 
