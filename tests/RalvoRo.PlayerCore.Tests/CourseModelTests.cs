@@ -70,6 +70,8 @@ namespace RalvoRo.PlayerCore.Tests
 
             Assert.True(settings.Chemistry.XianShiNongDu);
             Assert.True(settings.Chemistry.GetChemContainerShowState(Sample.Beaker));
+            var noContainers = new LabModel_2_0_0.ChemistrySettingData { ChemContainerSetting = null };
+            Assert.False(new CourseChemistrySettingV20(settings, noContainers).GetChemContainerShowState(Sample.Beaker));
             settings.Chemistry.XianShiNongDu = false;
 
             Assert.False(settings.Magnetism.XianShiCiGanXian);
@@ -365,6 +367,13 @@ namespace RalvoRo.PlayerCore.Tests
             question.Question = "闭合开关后小灯泡为什么会发光？";
             question.Score = 20;
             reports.ModifyReport(sample);
+            var oldPicture = Path.Combine(TestLab.NewTempDir(), "circuit.png");
+            var newPicture = Path.Combine(TestLab.NewTempDir(), "circuit.png");
+            File.WriteAllText(oldPicture, "old");
+            File.WriteAllText(newPicture, "new");
+            question.SketchMap = oldPicture;
+            Save("ReportsPicture");
+            question.SketchMap = newPicture;
 
             var added = CourseReport.Create();
             added.StepTitle = "测量电压";
@@ -381,7 +390,9 @@ namespace RalvoRo.PlayerCore.Tests
             reports.DeleteReport(dropped.Id);
             Assert.Null(reports.GetReport(dropped.Id));
 
-            var saved = Reload(Save("ReportsSaved")).Report;
+            var labPath = Save("ReportsSaved");
+            Assert.Equal("new", ReadEntry(labPath, "resource/circuit.png"));
+            var saved = Reload(labPath).Report;
             Assert.Equal(new[] { Sample.Report, added.Id }.OrderBy(x => x), saved.Reports.Select(r => r.Id).OrderBy(x => x));
             var savedSample = saved.GetReport(Sample.Report).GetQuestion(0);
             Assert.Equal("闭合开关后小灯泡为什么会发光？", savedSample.Question);
@@ -419,6 +430,12 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.Equal(new Vector3(0, 1.6f, -1.1f), camera.Position);
             Assert.Equal(new Vector3(35, 0, 0), camera.EulerAngle);
 
+            var principle = teach.TeachItemDatas.First().GetInfoContent(0);
+            principle.ContentText += "<sprite n=circuit w=120 h=40 s=1 c=white>";
+            teach.UpdateSpriteSize(1.5f);
+            teach.UpdateSpriteSize(2f);
+            Assert.EndsWith(" s=4 c=white>", principle.ContentText);
+
             var item = CourseTeachInfoItemV20.Create();
             item.Title = "实验器材";
             var content = CourseTeachInfoContentV20.Create();
@@ -426,8 +443,8 @@ namespace RalvoRo.PlayerCore.Tests
             item.AddInfoContent(content);
             teach.AddTeachInfo(item);
             teach.UpdateTeachInfoTitle("实验原理", "实验原理与公式");
-            model.ExperData.PageTableIds = new[] { "table-voltage", "table-current" };
-            model.ExperData.TableDatas = new[] { "{\"Id\":\"table-current\"}" };
+            model.ExperData.PageTableIds = model.ExperData.PageTableIds.Append("table-current");
+            model.ExperData.TableDatas = model.ExperData.TableDatas.Select(t => "{\"Id\":\"table-current\"}");
             model.ExperData.ChartData = "{\"Type\":\"Bar\"}";
             model.Resource.AddInterResource("circuit", "circuit.png");
             model.Resource.AddExterResource("video", "https://example.com/circuit.mp4");

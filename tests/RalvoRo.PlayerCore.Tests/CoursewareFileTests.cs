@@ -136,9 +136,15 @@ namespace RalvoRo.PlayerCore.Tests
         {
             TestLab.EnterPlayer();
             var noData = Path.Combine(TestLab.NewTempDir(), "NoData.lab");
+            var newer = Path.Combine(TestLab.NewTempDir(), "NewerVersion.lab");
             using (var zip = System.IO.Compression.ZipFile.Open(noData, System.IO.Compression.ZipArchiveMode.Create))
             {
                 zip.CreateEntry("readme.txt");
+            }
+            using (var zip = System.IO.Compression.ZipFile.Open(newer, System.IO.Compression.ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(zip.CreateEntry("main.ndlab").Open()))
+            {
+                writer.Write("{\"version\":\"3.0.0\"}");
             }
             var cases = new[]
             {
@@ -152,6 +158,9 @@ namespace RalvoRo.PlayerCore.Tests
                 Assert.Equal(c.Item2, ParseError(c.Item1, true));
             }
             Assert.Equal("parse lab data file error.", ParseError(noData, true));
+            Assert.Equal("parse lab data file error.", ParseError(noData, false));
+            Assert.Equal("parse lab data file error.", ParseError(newer, true));
+            Assert.False(Player.LoadCourseware(noData));
         }
 
         [Fact]

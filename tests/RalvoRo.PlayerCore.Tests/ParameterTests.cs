@@ -437,6 +437,10 @@ namespace RalvoRo.PlayerCore.Tests
                 copyGuid + "/Voltage:IsShow=True,IsEditor=False",
                 copyGuid + "/InternalResistance:IsShow=False",
             }, rows);
+
+            string renamed = Guid.NewGuid().ToString();
+            editor.Replace(copyGuid, renamed);
+            Assert.Equal("False", editor.GetValue(renamed, "InternalResistance", "IsShow"));
         }
     }
 }

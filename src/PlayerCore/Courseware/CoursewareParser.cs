@@ -211,7 +211,7 @@ namespace RalvoRo.PlayerCore.Courseware {
                 return false;
             }
            
-            return true;
+            return labModel != null;
         }
 
         #region CorrectEquipData

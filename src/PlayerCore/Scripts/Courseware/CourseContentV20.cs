@@ -78,7 +78,7 @@ namespace RalvoRo.PlayerCore.Courseware
         /// 设置课件内容数据
         /// </summary>
         /// <param name="labJD">main.ndlab 的原始数据，可为null</param>
-        /// <param name="labModel">main.ndlab 的数据模型，可为null（解析失败时为空白课件）</param>
+        /// <param name="labModel">main.ndlab 的数据模型，可为null（为null时为空白课件）</param>
         /// <param name="applySettings">是否把设置应用到播放器（全局缩放比例）；只解析内容时为false</param>
         public void SetData(JsonData labJD, LabModel labModel, bool applySettings)
         {

@@ -215,7 +215,7 @@ namespace RalvoRo.PlayerCore.Courseware
         /// 设置课件内容（main.ndlab），之后课件为未修改状态
         /// </summary>
         /// <param name="labJD">原始数据，可为null</param>
-        /// <param name="labModel">数据模型，可为null（解析失败时为空白课件）</param>
+        /// <param name="labModel">数据模型，可为null（为null时为空白课件）</param>
         /// <param name="applySettings">是否把设置应用到播放器（全局缩放比例）</param>
         public void SetContentData(JsonData labJD, LabModel labModel, bool applySettings)
         {

@@ -91,7 +91,8 @@ namespace RalvoRo.PlayerCore.Courseware
 			JsonData labJD;
 			// 如果是2.0就有实验数据模型
 			ExperDataModel experData;
-			this.ParseCourseModel(labFilePath, out editParams, out labJD, out labModel, out experData);
+			if (!this.ParseCourseModel(labFilePath, out editParams, out labJD, out labModel, out experData))
+				return false;
 			if (editParams == null)
 				editParams = new ParaDataEditorList[] { };
 			ParaDataEditorManager.Instance.SetData(editParams);
@@ -115,9 +116,13 @@ namespace RalvoRo.PlayerCore.Courseware
 					LabModel labModel;
 					JsonData labJD;
 					ExperDataModel experData;
-					this.ParseCourseModel(labFilePath, out editParams, out labJD, out labModel, out experData);
+					var parserSuccess = this.ParseCourseModel(labFilePath, out editParams, out labJD, out labModel, out experData);
 					ASETool.Loom.QueueOnMainThread(() =>
 					{
+						if (!parserSuccess) {
+							callback?.Invoke(false);
+							return;
+						}
 						if (editParams == null)
 							editParams = new ParaDataEditorList[] { };
 						ParaDataEditorManager.Instance.SetData(editParams);
@@ -164,9 +169,15 @@ namespace RalvoRo.PlayerCore.Courseware
 					LabModel labModel;
 					JsonData labJD;
 					ExperDataModel experData;
-					this.ParseCourseModel(labFilePath, out editParams, out labJD, out labModel, out experData);
+					var parserSuccess = this.ParseCourseModel(labFilePath, out editParams, out labJD, out labModel, out experData);
 					ASETool.Loom.QueueOnMainThread(() =>
 					{
+						if (!parserSuccess)
+						{
+							errorCallback?.Invoke("parse lab data file error.");
+							return;
+						}
+
 						var courseModel = new CourseModelV20();
 						courseModel.Initialize();
 						courseModel.LabFilePath = labFilePath.Replace("\\", "/");
@@ -360,7 +371,7 @@ namespace RalvoRo.PlayerCore.Courseware
 			return this.parser.CheckEquipDataSame(equipA, equipB);
 		}
 		#region private functions
-		private void ParseCourseModel(string labFilePath,
+		private bool ParseCourseModel(string labFilePath,
 			out ParaDataEditorList[] editParams,
 			out JsonData labJD,
 			out LabModel labModel,
@@ -371,8 +382,9 @@ namespace RalvoRo.PlayerCore.Courseware
 			unpackDir = unpackDir.Replace("\\", "/");
 
 			this.parser.ParseEquipExparams(unpackDir, out editParams);
-			this.parser.ParseCoursewareData(unpackDir, out labJD, out labModel);
+			var parserSuccess = this.parser.ParseCoursewareData(unpackDir, out labJD, out labModel);
 			this.parser.ParseExperDatas(unpackDir, out experData);
+			return parserSuccess;
 		}
 
 		private void ClearCoursewareData(string unpackDir)

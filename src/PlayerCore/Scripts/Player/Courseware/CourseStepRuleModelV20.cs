@@ -1145,7 +1145,7 @@ namespace RalvoRo.PlayerCore.Courseware
                 //Load图片
                 LoadPicLabStepData(picSrcDir, LabStepSingleton<BuildStepDataController>.Instance.OverViewLabStepData);
                 var stepDataDict = LabStepSingleton<BuildStepDataController>.Instance.StepDataDict;
-                if (stepDataDict != null && stepDataDict.Count > 0)
+                if (stepDataDict != null)
                 {
                     foreach (var step in stepDataDict.Values)
                     {
@@ -1567,7 +1567,7 @@ namespace RalvoRo.PlayerCore.Courseware
                 }
                 if (System.IO.File.Exists(srcPath))
                 {
-                    System.IO.File.Copy(srcPath, desPath);
+                    System.IO.File.Copy(srcPath, desPath, true);
                     return true;
                 }
             }

@@ -27,6 +27,7 @@ namespace RalvoRo.PlayerCore.Courseware
             }
             set
             {
+                value = value != null ? new List<string>(value) : null;
                 if (this.dataModel.PageTableIds == null)
                 {
                     this.dataModel.PageTableIds = new List<string>();
@@ -63,6 +64,7 @@ namespace RalvoRo.PlayerCore.Courseware
             }
             set
             {
+                value = value != null ? new List<string>(value) : null;
                 if (this.dataModel.TableJsonDatas == null)
                 {
                     this.dataModel.TableJsonDatas = new List<string>();

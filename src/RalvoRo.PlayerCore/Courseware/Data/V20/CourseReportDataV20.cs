@@ -466,7 +466,7 @@ namespace RalvoRo.PlayerCore.Courseware
 
                 if (File.Exists(srcPath))
                 {
-                    File.Copy(srcPath, dstPath);
+                    File.Copy(srcPath, dstPath, true);
                     return true;
                 }
             }

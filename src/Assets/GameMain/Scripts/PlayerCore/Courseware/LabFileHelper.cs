@@ -23,9 +23,9 @@ namespace RalvoRo.PlayerCore.Courseware
                 JsonData jd = JsonMapper.ToObject(jsonStr);
                 return ResolveEquipments(jd);
             }
-            catch(Exception)
+            catch(Exception ex)
             {
-                UnityEngine.Debug.LogErrorFormat("[LabFileHelper]");
+                UnityEngine.Debug.LogErrorFormat("[LabFileHelper] resolve equipments from {0} exception: {1}", labFilePath, ex.Message);
             }
             return null;
         }

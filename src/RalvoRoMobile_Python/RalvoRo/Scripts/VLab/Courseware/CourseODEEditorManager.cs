@@ -32,7 +32,7 @@ namespace RalvoRo.PlayerCore.Courseware
                 if (temp.m_id.Equals(oldID))
                 {
                     temp.m_id = newID;
-                    return;
+                    continue;
                 }
             }
         }

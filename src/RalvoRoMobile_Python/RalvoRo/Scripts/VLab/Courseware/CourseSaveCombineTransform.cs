@@ -269,7 +269,7 @@ namespace RalvoRo.PlayerCore.Courseware
                 {
                     var data = new LabDataConvert.LabParticleIntroduceData();
                     data.SetJsonData(introduceData[j]);
-                    AddParticleIntroduceData(data.Title, data);
+                    AddOrUpdateParticleIntroduceData(data.Title, data);
                 }
             }
         }

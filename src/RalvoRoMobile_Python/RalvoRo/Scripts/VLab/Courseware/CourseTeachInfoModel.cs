@@ -280,7 +280,7 @@ namespace RalvoRo.PlayerCore.Courseware
                         {
                             matchSize = matchSize * sizeScale;
                         }
-                        string newScaleTxt = CSpriteScale + matchSize;
+                        string newScaleTxt = CSpriteScale + Mathf.CeilToInt(matchSize);
                         string newSingleTabStr = singleTag.Replace(sizeMatch.ToString(), newScaleTxt);
                         allContentTxt = allContentTxt.Replace(singleTag, newSingleTabStr);
                     }

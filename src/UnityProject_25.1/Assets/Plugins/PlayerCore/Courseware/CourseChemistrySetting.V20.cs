@@ -227,6 +227,8 @@ namespace RalvoRo.PlayerCore.Courseware
         {
             if (string.IsNullOrEmpty(guid))
                 return false;
+            if (settingData == null || settingData.ChemContainerSetting == null || settingData.ChemContainerSetting.ContainerSettings == null)
+                return false;
             var index = settingData.ChemContainerSetting.ContainerSettings.FindIndex((item) => item.Guid == guid);
             if (index >= 0)
             {

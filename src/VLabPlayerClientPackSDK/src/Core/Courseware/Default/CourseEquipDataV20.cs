@@ -282,9 +282,8 @@ namespace RalvoRo.PlayerCore.Courseware
                 if (!this.srcData.groupData.listSlaveItem.Contains(slaveDataV20.SrcData))
                 {
                     this.srcData.groupData.listSlaveItem.Add(slaveDataV20.SrcData);
+                    this.AddSlaveInstance(slaveDataV20.SrcData);
                 }
-
-                this.AddSlaveInstance(slaveDataV20.SrcData);
             }
         }
 

@@ -316,9 +316,10 @@ namespace RalvoRo.PlayerCore.Courseware
                     equipTemplate.Owner = this;
                     templateDict.Add(equipTemplate.GUID, equipTemplate);
                     InvokeStateChange();
+                    return true;
                 }
             }
-            return true;
+            return false;
         }
 
         private CourseEquipTemplate AddEquipTemplate(EquipTemplateData templateData)
