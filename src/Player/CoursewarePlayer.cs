@@ -472,8 +472,8 @@ namespace RalvoRo.PlayerCore.Player {
 
         private void ConstructCourseware(string labFilePath, float startTime) {
             var labName = Path.GetFileNameWithoutExtension(labFilePath);
-            CourseMgr.LoadCoursewareAsync(labFilePath, (success1) => {
-                if (!success1) {
+            CourseMgr.LoadCoursewareAsync(labFilePath, (loaded) => {
+                if (!loaded) {
                     if (null != openCoursewareFailureHandler) {
                         this.openCoursewareFailureHandler(this, new OpenCoursewareFailureEventArgs(labName, "parse lab data failed."));
                     }
@@ -486,8 +486,8 @@ namespace RalvoRo.PlayerCore.Player {
                     this.openCoursewareParsedHandler(this, new OpenCoursewareParsedEventArgs(labName));
                 }
                 InitCameraView();
-                sceneConstructor.ConstructAsync((success2) => {
-                    if (!success2) {
+                sceneConstructor.ConstructAsync((constructed) => {
+                    if (!constructed) {
                         if (null != openCoursewareFailureHandler) {
                             this.openCoursewareFailureHandler(this, new OpenCoursewareFailureEventArgs(labName, "construct scene failed."));
                         }
@@ -549,10 +549,10 @@ namespace RalvoRo.PlayerCore.Player {
 
         private void ClearCourseObjects() {
             var guidList = MonoSingleton<LabObjectIdManager>.Instance.GetAllGuids();
-            var labcmnLab = DependencyInjection.Container.Resolve<ILabSceneMgr>();            
-            if (null != labcmnLab) {
-                labcmnLab.InvokeOnDestroyLabObject(guidList);
-                labcmnLab.InvokeOnDestroyAllLabObject();
+            var labSceneMgr = DependencyInjection.Container.Resolve<ILabSceneMgr>();            
+            if (null != labSceneMgr) {
+                labSceneMgr.InvokeOnDestroyLabObject(guidList);
+                labSceneMgr.InvokeOnDestroyAllLabObject();
             }
             MonoSingleton<LabObjectIdManager>.Instance.Clear();
             Singleton<LabObjectManager>.Instance.ResetLabObjDict();

@@ -67,9 +67,9 @@ namespace RalvoRo.PlayerCore.Player
         }
         private void RemoveLinkEntityID(string guid)
         {
-            string guidId = GetEntityId(guid);
-            if (entityIdList.ContainsKey(guidId))
-                entityIdList.Remove(guidId);
+            string entityId = GetEntityId(guid);
+            if (entityIdList.ContainsKey(entityId))
+                entityIdList.Remove(entityId);
         }
         public void RemoveGUID(string guid)
         {

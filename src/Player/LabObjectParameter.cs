@@ -23,7 +23,7 @@ namespace RalvoRo.PlayerCore.Player
         public string LabObjectName { get; set; }
         public string LabObjectType { get; set; }
         public Boolean CanDelete { get; set; }
-        public bool IsTro { get; set; }
+        public bool IsIntro { get; set; }
         public bool LockButton { get; set; }
         public Boolean LabObjectState { get; set; }
         public OperatePara[] OperateParas { get; set; } 
@@ -62,19 +62,19 @@ namespace RalvoRo.PlayerCore.Player
 
             if (!string.IsNullOrEmpty(tag))
             {
-                IsTro = bool.Parse(tag);
+                IsIntro = bool.Parse(tag);
             }
             else
             {
                 if (jsonData.ContainsKey(Key_Intro))
                 {
-                    IsTro = (bool)jsonData[Key_Intro];
-                    ParaDataEditorManager.Instance.SetValue(this.ID, Key_Intro, Key_Intro, IsTro.ToString());
+                    IsIntro = (bool)jsonData[Key_Intro];
+                    ParaDataEditorManager.Instance.SetValue(this.ID, Key_Intro, Key_Intro, IsIntro.ToString());
                 }
                 else
                 {
-                    IsTro = true;
-                    ParaDataEditorManager.Instance.SetValue(this.ID, Key_Intro, Key_Intro, IsTro.ToString());
+                    IsIntro = true;
+                    ParaDataEditorManager.Instance.SetValue(this.ID, Key_Intro, Key_Intro, IsIntro.ToString());
                 }
             }
 
@@ -87,7 +87,7 @@ namespace RalvoRo.PlayerCore.Player
                     var data = VLabResourceCenter.Instance.GetEquipmentByCode(courseObj.EquipCode);
                     if (data != null)
                     {
-                        IsTro = data.MenuData.CanSwitchIntro;
+                        IsIntro = data.MenuData.CanSwitchIntro;
                     }
                 }
             }
@@ -96,14 +96,14 @@ namespace RalvoRo.PlayerCore.Player
             //如果没有说明书，则更改为介绍为假
             if (Autofac.DependencyInjection.Container.Resolve<IVLabCommon>().ApplicationType == ApplicationType.PlayerCore)
             {
-                if (IsTro)
+                if (IsIntro)
                 {
                     var courObj = PlayerCoreEntry.CourseScene.EquipObjectList.GetEquipObject(ID);
                     if (courObj != null)
                     {
                         if (courObj.EquipIntrocements == null || courObj.EquipIntrocements.Count < 1)
                         {
-                            IsTro = false;
+                            IsIntro = false;
                         }
                     }
                 }

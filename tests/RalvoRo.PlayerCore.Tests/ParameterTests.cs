@@ -146,7 +146,7 @@ namespace RalvoRo.PlayerCore.Tests
             Assert.Equal("101", param.LabObjectType);
             Assert.True(param.CanDelete);
             Assert.True(param.LabObjectState);
-            Assert.True(param.IsTro);  // the catalogue's CanSwitchIntro and manual win over the answer's
+            Assert.True(param.IsIntro);  // the catalogue's CanSwitchIntro and manual win over the answer's
             var reset = Assert.IsType<ButtonOperatePara>(param.OperateParas[0]);
             Assert.Equal("复位", reset.DisplayName);
             Assert.True(reset.IsShow && reset.IsEditor);
