@@ -181,12 +181,10 @@ namespace RalvoRo.PlayerCore.Player {
             LabCameraMgr.Instance.UnRegisterCamera(LabCameraType.FreeModeCamera);
             LabCameraMgr.Instance.UnRegisterCamera(LabCameraType.LModeCamera);
             if (null != closePlayerProgressHandler) {
-                var args = new ClosePlayerProgressEventArgs(1.0f);
-                this.closePlayerProgressHandler(this, args);
+                this.closePlayerProgressHandler(this, new ClosePlayerProgressEventArgs(1.0f));
             }
             if (null != closePlayerSuccessHandler) {
-                var args = new ClosePlayerSuccessEventArgs(1.0f);
-                this.closePlayerSuccessHandler(this, args);
+                this.closePlayerSuccessHandler(this, new ClosePlayerSuccessEventArgs(1.0f));
             }
             isWorking = false;
             if (null != exitPlayerHandler) {
@@ -194,12 +192,10 @@ namespace RalvoRo.PlayerCore.Player {
             }
             ResetPlayer();
             if (null != closePlayerProgressHandler) {
-                var args = new ClosePlayerProgressEventArgs(1.0f);
-                this.closePlayerProgressHandler(this, args);
+                this.closePlayerProgressHandler(this, new ClosePlayerProgressEventArgs(1.0f));
             }
             if (null != closePlayerSuccessHandler) {
-                var args = new ClosePlayerSuccessEventArgs(Time.realtimeSinceStartup - start);
-                this.closePlayerSuccessHandler(this, args);
+                this.closePlayerSuccessHandler(this, new ClosePlayerSuccessEventArgs(Time.realtimeSinceStartup - start));
             }
         }
 

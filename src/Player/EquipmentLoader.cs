@@ -147,7 +147,7 @@ namespace RalvoRo.PlayerCore.Player
                     }
                     return;
                 }
-                var agenter = DependencyInjection.Container.Resolve<IPlayerLuaAgenter>() as PlayerLuaAgenter;
+                var agenter = DependencyInjection.Container.Resolve<IPlayerLuaAgenter>();
                 agenter.AddElementAgent(equipMetaData.Code);
 
                 NDLoad.LoadPrefabAsync<GameObject>(bundlePath, equipMetaData.Code, go =>

@@ -428,8 +428,7 @@ namespace RalvoRo.PlayerCore.Player
                 var tjd = item.Value.labObjJD;
                 if (tjd != null && tjd.ContainsKey("LabObjectType") && tjd["LabObjectType"].ToString() == typeName)
                 {
-                    int serialNum = item.Value.serialNum;
-                    numberList.Add(serialNum);
+                    numberList.Add(item.Value.serialNum);
                 }
             }
 

@@ -129,11 +129,11 @@ namespace RalvoRo.PlayerCore.Player
 
             if (jsonData != null)
             {
-                if (jsonData.ContainsKey(Key_VALUE)) DisplayValue = (float)((float)jsonData[Key_VALUE]);
+                if (jsonData.ContainsKey(Key_VALUE)) DisplayValue = (float)jsonData[Key_VALUE];
 
-                if (jsonData.ContainsKey(Key_MIN)) MinValue = (float)((float)jsonData[Key_MIN]);
-                if (jsonData.ContainsKey(Key_MAX)) MaxValue = (float)((float)jsonData[Key_MAX]);
-                if (jsonData.ContainsKey(Key_STEP)) StepValue = (float)((float)jsonData[Key_STEP]);
+                if (jsonData.ContainsKey(Key_MIN)) MinValue = (float)jsonData[Key_MIN];
+                if (jsonData.ContainsKey(Key_MAX)) MaxValue = (float)jsonData[Key_MAX];
+                if (jsonData.ContainsKey(Key_STEP)) StepValue = (float)jsonData[Key_STEP];
                 if (jsonData.ContainsKey(Key_FORMAT)) FormatValue = (string)jsonData[Key_FORMAT];
             }
         }

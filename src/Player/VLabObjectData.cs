@@ -109,8 +109,7 @@ namespace RalvoRo.PlayerCore.Player
         /// <returns></returns>
         public JsonData GetParams(string id)
         {
-            var result = onGetParamsCallBack?.Invoke(id);
-            return result;
+            return onGetParamsCallBack?.Invoke(id);
         }
 
         /// <summary>
