@@ -17,7 +17,7 @@ using Xunit;
 namespace RalvoRo.PlayerCore.Tests
 {
     /// <summary>
-    /// Equipment parameters, UI relays and running settings (issue 7), the 3D layer's part played by the test: its
+    /// Equipment parameters, UI relays and running settings, the 3D layer's part played by the test: its
     /// listeners registered through IVLabObjectData / IVLabUIAction and the host's Outside "Create" message.
     /// </summary>
     public class ParameterTests
@@ -51,7 +51,7 @@ namespace RalvoRo.PlayerCore.Tests
             builder.Update(DependencyInjection.Container);
         }
 
-        /// <summary> Opens the sample and tells the player the battery's entity id, as the host does (S7). </summary>
+        /// <summary> Opens the sample and tells the player the battery's entity id, as the host does. </summary>
         private static CourseModel OpenSampleWithBattery()
         {
             var model = TestLab.OpenSample();
