@@ -89,11 +89,11 @@ namespace RalvoRo.PlayerCore.Player
 
         internal void SetCameraOperater(IFreeCameraOperater op)
         {
-            if ((op as TouchFreeCameraOperater))
+            if (op as TouchFreeCameraOperater)
             {
                 touchOperater = op;
             }
-            else if ((op as MouseFreeCameraOperater))
+            else if (op as MouseFreeCameraOperater)
             {
                 mouseOperater = op;
             }
@@ -109,19 +109,19 @@ namespace RalvoRo.PlayerCore.Player
 
         LabCameraOperater()
         {
-            this.RegisterMsgByChannel(MsgChannel.Main, "CameraViewState", CameraViewChangeMsg);
+            this.RegisterMsgByChannel(MsgChannel.Main, "CameraViewState", OnCameraViewStateMsg);
             this.RegisterMsgLabAction("*", OnLabObjectAction);
         }
 
-        private void CameraViewChangeMsg(string msgName, object content)
+        private void OnCameraViewStateMsg(string msgName, object content)
         {
          
-            var isTrue = content as LabObjectBoolData;
-            if (isTrue == null) return;
+            var viewState = content as LabObjectBoolData;
+            if (viewState == null) return;
 
-            LabOperaterDefine.isWatchMode = isTrue.isTrue;
+            LabOperaterDefine.isWatchMode = viewState.isTrue;
 
-            if (isTrue.isTrue)
+            if (viewState.isTrue)
             {
                 if (mouseOperater != null) mouseOperater.SetOperationChecker(LabOperaterDefine.MouseOperaterChecker2);
                 if (touchOperater != null) touchOperater.SetOperationChecker(LabOperaterDefine.TouchOperaterChecker2);

@@ -186,10 +186,10 @@ namespace RalvoRo.PlayerCore.Player
             //单指
             if (Input.touchCount == 1 && !IsPointerOverUIObject(Input.GetTouch(0).position))
             {
-                var flag = !IsPointerOverTarget(Input.GetTouch(0).position, ref currentHandlerTarget);
+                var isOverEmptySpace = !IsPointerOverTarget(Input.GetTouch(0).position, ref currentHandlerTarget);
                 if (Input.GetTouch(0).phase == TouchPhase.Began)
                 {
-                    if (flag)
+                    if (isOverEmptySpace)
                     {
                         return RotateCamera();
                     }
@@ -271,10 +271,10 @@ namespace RalvoRo.PlayerCore.Player
             //单指
             if (Input.touchCount == 1 && !IsPointerOverUIObject(Input.GetTouch(0).position))
             {
-                var flag = IsPointerOverTarget(Input.GetTouch(0).position, ref currentHandlerTarget);
+                var isOverTarget = IsPointerOverTarget(Input.GetTouch(0).position, ref currentHandlerTarget);
                 if (Input.GetTouch(0).phase == TouchPhase.Began)
                 {
-                    if (!flag)
+                    if (!isOverTarget)
                     {
                         return RotateCamera();
                     }

@@ -222,16 +222,16 @@ namespace RalvoRo.PlayerCore.Player
         }
         protected virtual void RotateCamera(Camera camera, Vector3 midWatchPostion, Vector2 inputPositionOffset)
         {
-            var transform = camera.transform;
-            var moveValue = new Vector2(inputPositionOffset.x * thetaSpeed * Time.deltaTime, inputPositionOffset.y * phiSpeed * Time.deltaTime);
-            transform.RotateAround(midWatchPostion, Vector3.up, moveValue.x);
-            transform.RotateAround(midWatchPostion, transform.right, moveValue.y);
+            var cameraTransform = camera.transform;
+            var rotateOffset = new Vector2(inputPositionOffset.x * thetaSpeed * Time.deltaTime, inputPositionOffset.y * phiSpeed * Time.deltaTime);
+            cameraTransform.RotateAround(midWatchPostion, Vector3.up, rotateOffset.x);
+            cameraTransform.RotateAround(midWatchPostion, cameraTransform.right, rotateOffset.y);
             if (needRotateList.Exists(x => x.rotateObject == camera.gameObject))
             {
                 var data = needRotateList.Find(x => x.rotateObject == camera.gameObject);
                 needRotateList.Remove(data);
             }
-            needRotateList.Add(new RotateIntertiaData { rotateObject = camera.gameObject, midRotatePosition = midWatchPostion, rotateIntertia = moveValue * 0.3f });
+            needRotateList.Add(new RotateIntertiaData { rotateObject = camera.gameObject, midRotatePosition = midWatchPostion, rotateIntertia = rotateOffset * 0.3f });
         }
         protected virtual void FixCameraView(Camera camera, CameraFixedData fixData)
         {
