@@ -10,7 +10,7 @@ namespace RalvoRo.PlayerCore.Player
         protected override void Start()
         {
             base.Start();
-            var labScene = Autofac.DependencyInjection.Container.Resolve<ISceneManager>() as SceneManager;
+            var labScene = Autofac.DependencyInjection.Container.Resolve<ISceneManager>();
             CameraThresholdY = labScene.TableCenter.y + 0.02f;
         }
 
@@ -133,7 +133,7 @@ namespace RalvoRo.PlayerCore.Player
         protected override void ZoomCamera(Camera camera, float zoomScale)
         {
             base.ZoomCamera(camera, zoomScale);
-            var fov = Mathf.Clamp(camera.fieldOfView, 25, 90);
+            var fov = Mathf.Clamp(camera.fieldOfView, MinFov, MaxFov);
             LabOperaterDefine.controlCamera.fieldOfView = fov;
             LabOperaterDefine.fovCamera.fieldOfView = fov;
         }
@@ -146,7 +146,7 @@ namespace RalvoRo.PlayerCore.Player
                 for (int i = 0; i < needZoomList.Count; i++)
                 {
                     var element = needZoomList[i];
-                    var fov = Mathf.Clamp(element.zoomObject.fieldOfView, 25, 90);
+                    var fov = Mathf.Clamp(element.zoomObject.fieldOfView, MinFov, MaxFov);
                     LabOperaterDefine.controlCamera.fieldOfView = fov;
                     LabOperaterDefine.fovCamera.fieldOfView = fov;
                 }
