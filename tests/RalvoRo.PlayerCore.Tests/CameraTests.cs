@@ -9,7 +9,7 @@ using Xunit;
 namespace RalvoRo.PlayerCore.Tests
 {
     /// <summary>
-    /// The free camera (issue 8): the player's controlled camera driven frame by frame by the engine's input.
+    /// The free camera: the player's controlled camera driven frame by frame by the engine's input.
     /// Default strengths are 0.5 and deltaTime 1/60, so the expected values below are the operators' maths.
     /// </summary>
     public class CameraTests : IMsgReceiver, IDisposable
