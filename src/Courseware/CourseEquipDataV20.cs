@@ -245,8 +245,7 @@ namespace RalvoRo.PlayerCore.Courseware
                     return null;
                 }
                 
-                var cfg = AbstractDrugCfg.ParseFromLuaData(this.srcData.itemData.commonJsonData.jsonData);
-                return cfg;
+                return AbstractDrugCfg.ParseFromLuaData(this.srcData.itemData.commonJsonData.jsonData);
             }
         }
 
@@ -433,8 +432,7 @@ namespace RalvoRo.PlayerCore.Courseware
             
             if (includeMasterGUID)
             {
-                var guid = this.GUID;
-                result.Add(guid);
+                result.Add(this.GUID);
             }
 
             var slaves = this.GetAllSlaves();
@@ -442,8 +440,7 @@ namespace RalvoRo.PlayerCore.Courseware
             {
                 foreach (var slaveData in slaves)
                 {
-                    var guid = slaveData.GUID;
-                    result.Add(guid);
+                    result.Add(slaveData.GUID);
                 }
             }
 

@@ -158,8 +158,7 @@ namespace RalvoRo.PlayerCore.Courseware
         {
             get
             {
-                var guid = EquipCode;
-                var equipData = VLabResource.VLabResourceCenter.Instance.GetEquipmentByCode(guid);
+                var equipData = VLabResource.VLabResourceCenter.Instance.GetEquipmentByCode(EquipCode);
                 if (null == equipData)
                 {
                     return null;
@@ -173,8 +172,7 @@ namespace RalvoRo.PlayerCore.Courseware
         {
             get
             {
-                var guid = EquipCode;
-                var equipData = VLabResource.VLabResourceCenter.Instance.GetEquipmentByCode(guid);
+                var equipData = VLabResource.VLabResourceCenter.Instance.GetEquipmentByCode(EquipCode);
                 if (null == equipData)
                 {
                     return null;
@@ -316,8 +314,7 @@ namespace RalvoRo.PlayerCore.Courseware
         }
         public override void ClearEquipIntrocements()
         {
-            var guid = EquipCode;
-            var equipData = VLabResource.VLabResourceCenter.Instance.GetEquipmentByCode(guid);
+            var equipData = VLabResource.VLabResourceCenter.Instance.GetEquipmentByCode(EquipCode);
             if (null == equipData)
             {
                 return;
@@ -331,8 +328,7 @@ namespace RalvoRo.PlayerCore.Courseware
         }
         public override void ClearEquipPictures()
         {
-            var guid = EquipCode;
-            var equipData = VLabResource.VLabResourceCenter.Instance.GetEquipmentByCode(guid);
+            var equipData = VLabResource.VLabResourceCenter.Instance.GetEquipmentByCode(EquipCode);
             if (null == equipData)
             {
                 return;

@@ -88,8 +88,7 @@ namespace RalvoRo.PlayerCore.Courseware
         /// <returns></returns>
         public override ICollection<CourseEquipTemplate> GetAllEquipTemplates()
         {
-            List<CourseEquipTemplate> result = new List<CourseEquipTemplate>(templateDict.Values);
-            return result;
+            return new List<CourseEquipTemplate>(templateDict.Values);
         }
 
         public override ICollection<CourseEquipTemplate> GetAllEquipTemplatesByType(int equipTypeId)
@@ -185,16 +184,16 @@ namespace RalvoRo.PlayerCore.Courseware
 
             if (!templateDict.ContainsKey(guid))
             {
-                foreach (var equipObject in templateDict.Values)
+                foreach (var equipTemplate in templateDict.Values)
                 {
-                    var slaves = equipObject.GetAllSlaves();
+                    var slaves = equipTemplate.GetAllSlaves();
                     if (null != slaves)
                     {
                         foreach (var s in slaves)
                         {
                             if (s.GUID == guid)
                             {
-                                return equipObject;
+                                return equipTemplate;
                             }
                         }
                     }
@@ -351,8 +350,8 @@ namespace RalvoRo.PlayerCore.Courseware
             {
                 if(item is CourseEquipTemplateV20)
                 {
-                    CourseEquipTemplateV20 equippv20 = item as CourseEquipTemplateV20;
-                    if (equippv20.SrcData == templateData)
+                    CourseEquipTemplateV20 templateV20 = item as CourseEquipTemplateV20;
+                    if (templateV20.SrcData == templateData)
                     {
                         return true;
                     }

@@ -317,7 +317,7 @@ namespace RalvoRo.PlayerCore.Courseware
         {
             if (jsonData.ContainsKey(key))
             {
-                obj = (float) (float) jsonData[key];
+                obj = (float) jsonData[key];
             }
         }
 
@@ -325,14 +325,13 @@ namespace RalvoRo.PlayerCore.Courseware
         {
             if (jsonData.ContainsKey(key))
             {
-                obj = (double) (double) jsonData[key];
+                obj = (double) jsonData[key];
             }
         }
 
         public static string GetJson()
         {
-            string json = LitJson.JsonMapper.ToJson(_dic);
-            return json;
+            return LitJson.JsonMapper.ToJson(_dic);
         }
 
         public static LabDataConvert.LabParticleIntroduceData GetOldStepData()

@@ -1133,14 +1133,14 @@ namespace RalvoRo.PlayerCore.Courseware
         /// <summary>
         /// 加载所有图片
         /// </summary>
-        /// <param name="b"></param>
+        /// <param name="cfgExist"></param>
         /// <param name="srcDir"></param>
-        private void LoadPic(bool b, string srcDir)
+        private void LoadPic(bool cfgExist, string srcDir)
         {
             //数据都相对Temp文件夹下的资源目录
             string picSrcDir = System.IO.Path.Combine(srcDir, "resource/");
             picSrcDir = picSrcDir.Replace("\\", "/");
-            if (b)
+            if (cfgExist)
             {
                 //Load图片
                 LoadPicLabStepData(picSrcDir, LabStepSingleton<BuildStepDataController>.Instance.OverViewLabStepData);

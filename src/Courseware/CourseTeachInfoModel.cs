@@ -80,25 +80,25 @@ namespace RalvoRo.PlayerCore.Courseware
                 foreach (TeachInfoContentData contentData in item.contents)
                 {
                     MatchCollection headMatchs = Regex.Matches(contentData.content, CPatternFormula);
-                    foreach (var item1 in headMatchs)
+                    foreach (var match in headMatchs)
                     {
-                        string value = item1.ToString();
+                        string value = match.ToString();
                         int headLength = CFormulaStart.Length;
-                        string temp = value.Substring(headLength, value.IndexOf(" ", headLength) - headLength);
-                        listFormulaName.Add(temp);
+                        string formulaName = value.Substring(headLength, value.IndexOf(" ", headLength) - headLength);
+                        listFormulaName.Add(formulaName);
 
                         headLength = value.IndexOf(CFormulaSprite) + CFormulaSprite.Length;
-                        string temp1 = value.Substring(headLength, value.IndexOf(" ", headLength) - headLength);
-                        listSpriteName.Add(temp1);
+                        string spriteName = value.Substring(headLength, value.IndexOf(" ", headLength) - headLength);
+                        listSpriteName.Add(spriteName);
 
                         headLength = value.IndexOf(CSpriteWidth) + CSpriteWidth.Length;
-                        string temp2 = value.Substring(headLength, value.IndexOf(" ", headLength) - headLength);
-                        int width = System.Convert.ToInt32(temp2);
+                        string widthText = value.Substring(headLength, value.IndexOf(" ", headLength) - headLength);
+                        int width = System.Convert.ToInt32(widthText);
                         listSpriteW.Add(width);
 
                         headLength = value.IndexOf(CSpriteHeight) + CSpriteHeight.Length;
-                        string temp3 = value.Substring(headLength, value.IndexOf(" ", headLength) - headLength);
-                        int height = System.Convert.ToInt32(temp3);
+                        string heightText = value.Substring(headLength, value.IndexOf(" ", headLength) - headLength);
+                        int height = System.Convert.ToInt32(heightText);
                         listSpriteH.Add(height);
                     }
                 }
@@ -306,9 +306,9 @@ namespace RalvoRo.PlayerCore.Courseware
                     string headStart = "<formula n=" + @"\S{0,}";
                     MatchCollection headMatchs = Regex.Matches(allContentTxt, headStart);
 
-                    foreach (Match item1 in headMatchs)
+                    foreach (Match match in headMatchs)
                     {
-                        string headStr = item1.ToString();
+                        string headStr = match.ToString();
                         string titleName = headStr.Replace(CSpriteStart, "");
                         titleNameList.Add(titleName);
                     }

@@ -58,8 +58,7 @@ namespace RalvoRo.PlayerCore.Courseware
 
 		public bool UnpackCourseware(string labFilePath)
 		{
-			var result = this.packer.Unpack(labFilePath);
-			return result;
+			return this.packer.Unpack(labFilePath);
 		}
 
 		public void UnpackCoursewareAsync(string labFilePath, Action<bool> callback)

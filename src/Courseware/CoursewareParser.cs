@@ -118,8 +118,7 @@ namespace RalvoRo.PlayerCore.Courseware {
 
         public bool ParseCoursewareData(string unpackPath, out JsonData jsonData, out LabModel labModel) {
             string coursewareDataPath = Path.Combine(unpackPath, "main.ndlab");
-            bool result = AnalyzeCoursewareData(coursewareDataPath, out jsonData, out labModel);
-            return result;
+            return AnalyzeCoursewareData(coursewareDataPath, out jsonData, out labModel);
         }
 
         public bool ParseEquipExparams(string unpackPath, out ParaDataEditorList[] array) {
@@ -311,13 +310,13 @@ namespace RalvoRo.PlayerCore.Courseware {
 
         //重组设备模板
         private Dictionary<string, List<EquipTemplateData>> RecombineEquipTemplate(List<EquipTemplateData> equipTempList) {
-            Dictionary<string, List<EquipTemplateData>> ee = new Dictionary<string, List<EquipTemplateData>>();
+            Dictionary<string, List<EquipTemplateData>> equipTempDic = new Dictionary<string, List<EquipTemplateData>>();
             for(int i = 0; i < equipTempList.Count; i++) {
                 EquipTemplateData newtemp = equipTempList[i];
 
                 string codeStr = GetCode(newtemp.equipData);
-                if(ee.ContainsKey(codeStr)) {
-                    List<EquipTemplateData> oldtemplist = ee[codeStr];
+                if(equipTempDic.ContainsKey(codeStr)) {
+                    List<EquipTemplateData> oldtemplist = equipTempDic[codeStr];
                     EquipTemplateData sametemp = null;
                     foreach(EquipTemplateData tmp in oldtemplist) {
                         if(CheckEquipDataSame(newtemp.equipData, tmp.equipData)) {
@@ -326,7 +325,7 @@ namespace RalvoRo.PlayerCore.Courseware {
                         }
                     }
                     if(sametemp == null) {
-                        ee[codeStr].Add(newtemp);
+                        equipTempDic[codeStr].Add(newtemp);
                     }
                     else {
                         sametemp.isNotLimit = (sametemp.isNotLimit || newtemp.isNotLimit);
@@ -334,11 +333,11 @@ namespace RalvoRo.PlayerCore.Courseware {
                     }
                 }
                 else {
-                    ee.Add(codeStr, new List<EquipTemplateData> { newtemp });
+                    equipTempDic.Add(codeStr, new List<EquipTemplateData> { newtemp });
                 }
             }
 
-            return ee;
+            return equipTempDic;
         }
 
        

@@ -73,9 +73,9 @@ namespace RalvoRo.PlayerCore.Courseware
                     File.Delete(configDestPath);
                 }
                 string temp = JsonMapper.ToJson(m_list);
-                JsonData ss = JsonMapper.ToObject(temp);
+                JsonData listData = JsonMapper.ToObject(temp);
                 JsonData data = new JsonData();
-                data["list"] = ss;
+                data["list"] = listData;
                 string result = JsonMapper.ToJson(data);
                 File.WriteAllText(configDestPath, result, System.Text.Encoding.UTF8);
                 Debug.Log("absoluetlyPath:" + configDestPath);
