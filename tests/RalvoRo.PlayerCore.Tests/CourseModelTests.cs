@@ -15,7 +15,7 @@ using Xunit;
 namespace RalvoRo.PlayerCore.Tests
 {
     /// <summary>
-    /// The course model of issue 4, loaded from the sample courseware as the player opens it: settings, equipment and
+    /// The course model, loaded from the sample courseware as the player opens it: settings, equipment and
     /// groups, step rules, reports, teaching info, experiment data, resources, camera setting, the combination scene,
     /// and what a save through ICoursewareManager writes into the .lab.
     /// </summary>

@@ -13,7 +13,7 @@ using Xunit;
 namespace RalvoRo.PlayerCore.Tests
 {
     /// <summary>
-    /// The .lab file jobs of issue 5: unpack, load, parse, save and create a courseware, create equipment data and
+    /// The .lab file jobs: unpack, load, parse, save and create a courseware, create equipment data and
     /// list the resources a courseware needs, each run through the player or the courseware manager.
     /// </summary>
     public class CoursewareFileTests
