@@ -9,10 +9,6 @@ using Xunit;
 
 namespace RalvoRo.PlayerCore.Tests
 {
-    /// <summary>
-    /// The host's part for the tests, done as the example does it: the player scene, the player entered on it, and
-    /// the sample courseware packed as a .lab and opened. The engine and the container are process-wide.
-    /// </summary>
     /// <summary> GUIDs of the sample courseware (examples/PlayerHost/Sample/SimpleCircuit). </summary>
     internal static class Sample
     {
@@ -26,6 +22,10 @@ namespace RalvoRo.PlayerCore.Tests
         public const string Report = "2f1e0d9c-8b7a-4695-a4b3-c2d1e0f9a8b7";
     }
 
+    /// <summary>
+    /// The host's part for the tests, done as the example does it: the player scene, the player entered on it, and
+    /// the sample courseware packed as a .lab and opened. The engine and the container are process-wide.
+    /// </summary>
     internal static class TestLab
     {
         public static PlayerScene Scene { get; private set; }
