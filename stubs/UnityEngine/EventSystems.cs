@@ -6,25 +6,9 @@ namespace UnityEngine.EventSystems
     public class EventSystem : MonoBehaviour
     {
         /// <summary>
-        /// Null by default (no UI); set by the host, or by the first EventSystem component that wakes.
+        /// Null: there is no UI.
         /// </summary>
-        public static EventSystem current { get; set; }
-
-        private void Awake()
-        {
-            if (current == null)
-            {
-                current = this;
-            }
-        }
-
-        private void OnDestroy()
-        {
-            if (ReferenceEquals(current, this))
-            {
-                current = null;
-            }
-        }
+        public static EventSystem current { get; }
 
         /// <summary>
         /// Clears the list: nothing is drawn, so no raycaster can report a hit.
